@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MsgBoxUnit : MonoBehaviour {
+    void Start()
+    {
+    }
+    void Update()
+    {
+    }
+}

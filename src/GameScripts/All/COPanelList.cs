@@ -1,0 +1,507 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class COPanelList : MonoBehaviour
+{
+    private void CheckBagCellClick()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.playing && !COMsgbox.IsMsgBoxOn && !GameSlot.IsInSpeedSkip && !GameSlot.IsCurrentSentenceHidePanel)
+        {
+            if (Input.GetMouseButtonDown(0))
+            {
+                if (GetCellClickPosition(Input.mousePosition) > 0)
+                {
+                    hasClickDown = true;
+                    startPosition = Input.mousePosition;
+                    startPositionId = GetCellClickPosition(Input.mousePosition);
+                }
+            }
+            else if (Input.GetMouseButton(0) && hasClickDown)
+            {
+                if (GetCellClickPosition(Input.mousePosition) > 0)
+                {
+                    endPosition = Input.mousePosition;
+                    endPositionId = GetCellClickPosition(Input.mousePosition);
+                    int num = GetUpOrDown(Input.mousePosition);
+                    int itemId = GameSlot.dataBag.GetItemId(startPositionId);
+                    int itemId2 = GameSlot.dataBag.GetItemId(endPositionId);
+                    if (itemId > 0)
+                    {
+                        if (Vector3.Distance(startPosition, endPosition) > 30f && startPositionId != endPositionId)
+                        {
+                            if (itemId2 > 0)
+                            {
+                                if (itemId == 8 && itemId2 != 8)
+                                {
+                                    if (MapDataLib.mdItemLib.item[itemId2 - 1].isLive == 0)
+                                    {
+                                        dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                        dragHintText[0].text = SentenceBank.pack.sentences["copy"].ToString() + MapDataLib.mdItemLib.item[itemId2 - 1].name;
+                                        dragHintBack[0].transform.localScale = Vector3.one;
+                                        dragHintBack[1].transform.localScale = Vector3.zero;
+                                    }
+                                }
+                                else if (GameSlot.IsOpenCombine)
+                                {
+                                    CombineRule combineRule = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2);
+                                    int c = combineRule.c;
+                                    CombineHintType hintType = combineRule.hintType;
+                                    bool flag = false;
+                                    if (itemId2 < 9 && itemId > 9)
+                                    {
+                                        flag = true;
+                                    }
+                                    if (c != itemId2)
+                                    {
+                                        if (GameSlot.IsOpenAdvanceCombine)
+                                        {
+                                            if (flag)
+                                            {
+                                                dragHintBack[0].transform.localScale = Vector3.zero;
+                                                dragHintBack[1].transform.localScale = Vector3.one;
+                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
+                                            }
+                                            else if (GameStatus.currentCombineMode == CombineBtnMode.pair)
+                                            {
+                                                if (num == 1 || num == 2)
+                                                {
+                                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                    dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                    dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
+                                                    dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
+                                                    if (num == 1)
+                                                    {
+                                                        dragHintBack[0].transform.localScale = Vector3.one * 1.2f;
+                                                        dragHintBack[1].transform.localScale = Vector3.one * 0.8f;
+                                                    }
+                                                    else if (num == 2)
+                                                    {
+                                                        dragHintBack[0].transform.localScale = Vector3.one * 0.8f;
+                                                        dragHintBack[1].transform.localScale = Vector3.one * 1.2f;
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    dragHintBack[0].transform.localScale = Vector3.zero;
+                                                    dragHintBack[1].transform.localScale = Vector3.zero;
+                                                }
+                                            }
+                                            else if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
+                                            {
+                                                dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
+                                                dragHintBack[0].transform.localScale = Vector3.one;
+                                                dragHintBack[1].transform.localScale = Vector3.zero;
+                                            }
+                                            else if (GameStatus.currentCombineMode == CombineBtnMode.feed_first)
+                                            {
+                                                dragHintBack[0].transform.localScale = Vector3.zero;
+                                                dragHintBack[1].transform.localScale = Vector3.one;
+                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
+                                            }
+                                        }
+                                        else if (hintType == CombineHintType.combine)
+                                        {
+                                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                            dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
+                                            dragHintBack[0].transform.localScale = Vector3.one;
+                                            dragHintBack[1].transform.localScale = Vector3.zero;
+                                        }
+                                        else
+                                        {
+                                            dragHintBack[0].transform.localScale = Vector3.zero;
+                                            dragHintBack[1].transform.localScale = Vector3.one;
+                                            dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                            dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
+                                        }
+                                    }
+                                    else
+                                    {
+                                        dragHintBack[0].transform.localScale = Vector3.zero;
+                                        dragHintBack[1].transform.localScale = Vector3.one;
+                                        dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                        dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
+                                    }
+                                }
+                                else
+                                {
+                                    dragHintBack[0].transform.localScale = Vector3.one;
+                                    dragHintBack[1].transform.localScale = Vector3.zero;
+                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                    dragHintText[0].text = SentenceBank.pack.sentences["combine_not_open"].ToString();
+                                }
+                            }
+                            else
+                            {
+                                dragHintBack[0].transform.localScale = Vector3.zero;
+                                dragHintBack[1].transform.localScale = Vector3.one;
+                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                dragHintText[1].text = SentenceBank.pack.sentences["move"].ToString();
+                            }
+                        }
+                        else
+                        {
+                            dragHintBack[0].transform.localScale = Vector3.one;
+                            dragHintBack[1].transform.localScale = Vector3.zero;
+                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (startPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)startPositionId / 4f) * 120, 0f);
+                            dragHintText[0].text = SentenceBank.pack.sentences["choosing"].ToString() + MapDataLib.mdItemLib.item[itemId - 1].name;
+                        }
+                    }
+                    else
+                    {
+                        dragHintBack[0].transform.localScale = Vector3.zero;
+                        dragHintBack[1].transform.localScale = Vector3.zero;
+                    }
+                }
+                else
+                {
+                    dragHintBack[0].transform.localScale = Vector3.zero;
+                    dragHintBack[1].transform.localScale = Vector3.zero;
+                }
+                if (GameStatus.CurrentPlayMode == PlayMode.abyss)
+                {
+                    if (startPositionId > 0)
+                    {
+                        int itemId3 = GameSlot.dataBag.GetItemId(startPositionId);
+                        if (itemId3 > 0)
+                        {
+                            for (int i = 2; i <= 4; i++)
+                            {
+                                dragHintBack[i].transform.localScale = Vector3.one;
+                            }
+                            if (MapDataLib.mdItemLib.item[itemId3 - 1].IsFoodOrPotion)
+                            {
+                                dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_use"].ToString();
+                                dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
+                            }
+                            else if (MapDataLib.mdItemLib.item[itemId3 - 1].IsArrowBag || MapDataLib.mdItemLib.item[itemId3 - 1].IsStoneItem || MapDataLib.mdItemLib.item[itemId3 - 1].IsPoisonItem)
+                            {
+                                dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_self"].ToString();
+                                dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
+                            }
+                            else if (MapDataLib.mdItemLib.item[itemId3 - 1].IsEquipment)
+                            {
+                                dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_equip"].ToString();
+                                dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
+                            }
+                            else
+                            {
+                                dragHintBack[2].transform.localScale = Vector3.zero;
+                                dragHintBack[3].transform.localScale = Vector3.zero;
+                            }
+                            dragHintText[4].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_out"].ToString();
+                        }
+                        else
+                        {
+                            for (int j = 2; j <= 4; j++)
+                            {
+                                dragHintBack[j].transform.localScale = Vector3.zero;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        for (int k = 2; k <= 4; k++)
+                        {
+                            dragHintBack[k].transform.localScale = Vector3.zero;
+                        }
+                    }
+                }
+                else
+                {
+                    for (int l = 2; l <= 4; l++)
+                    {
+                        dragHintBack[l].transform.localScale = Vector3.zero;
+                    }
+                }
+                if (Input.GetMouseButton(1))
+                {
+                    hasClickDown = false;
+                    for (int m = 1; m <= dragHintBack.Count; m++)
+                    {
+                        dragHintBack[m - 1].transform.localScale = Vector3.zero;
+                    }
+                }
+            }
+            else if (Input.GetMouseButtonUp(0))
+            {
+                for (int n = 1; n <= dragHintBack.Count; n++)
+                {
+                    dragHintBack[n - 1].transform.localScale = Vector3.zero;
+                }
+                if (GetCellClickPosition(Input.mousePosition) > 0 && hasClickDown)
+                {
+                    hasClickDown = false;
+                    int upOrDown = GetUpOrDown(Input.mousePosition);
+                    endPosition = Input.mousePosition;
+                    if (Vector3.Distance(startPosition, endPosition) <= 30f)
+                    {
+                        startPositionId = GetCellClickPosition(Input.mousePosition);
+                        if (GameSlot.dataBag.GetItemOrderId(startPositionId) == 0)
+                        {
+                            if (!GameSlot.IsOpenCreateCrystal)
+                            {
+                                GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 0.2f, new Vector3(Random.Range(-210, 210), Random.Range(-300, 120), 0f)));
+                                GameSound.PlaySystemSoundByMode(3);
+                                RushReadStory();
+                            }
+                            else if (GameSlot.dataBag.BagEnergy >= MapDataLib.mdItemLib.GetExpNeedByLv(1))
+                            {
+                                GameSlot.dataBag.currentChoosedPositionId = startPositionId;
+                                CreateCrystal(1);
+                            }
+                            else
+                            {
+                                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["error_notenouphenergy"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), forgeErrorPosition, "", 0.5f));
+                            }
+                        }
+                        else if (GameSlot.IsOpenPanel)
+                        {
+                            GameSlot.dataBag.currentChoosedPositionId = startPositionId;
+                            OpenInfoPanel();
+                        }
+                        else
+                        {
+                            GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 0.2f, new Vector3(Random.Range(-210, 210), Random.Range(-300, 120), 0f)));
+                            GameSound.PlaySystemSoundByMode(3);
+                            RushReadStory();
+                        }
+                    }
+                    else
+                    {
+                        endPositionId = GetCellClickPosition(Input.mousePosition);
+                        if (startPositionId != endPositionId && GameSlot.dataBag.GetItemOrderId(startPositionId) != 0)
+                        {
+                            if (GameSlot.dataBag.GetItemOrderId(endPositionId) == 0)
+                            {
+                                int itemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                                int id = GameSlot.dataBag.item[itemOrderId - 1].id;
+                                int lv = GameSlot.dataBag.item[itemOrderId - 1].lv;
+                                int exp = GameSlot.dataBag.item[itemOrderId - 1].exp;
+                                float generateCD = GameSlot.dataBag.item[itemOrderId - 1].generateCD;
+                                RemoveItem(startPositionId);
+                                int insertOrderId = GameSlot.dataBag.GetInsertOrderId(endPositionId);
+                                GameSlot.dataBag.AddItemByOrder(insertOrderId, new DataItem(id, lv, exp, endPositionId, generateCD));
+                                bagCellBoardCanvas.newGenerateCD[startPositionId - 1] = 0f;
+                            }
+                            else
+                            {
+                                int itemId4 = GameSlot.dataBag.GetItemId(startPositionId);
+                                int itemId5 = GameSlot.dataBag.GetItemId(endPositionId);
+                                if (itemId4 == 8 && itemId5 != 8)
+                                {
+                                    if (MapDataLib.mdItemLib.item[itemId5 - 1].isLive == 0)
+                                    {
+                                        int itemOrderId2 = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                                        GameSlot.dataBag.item[itemOrderId2 - 1].id = itemId5;
+                                        GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
+                                    }
+                                }
+                                else if (GameSlot.IsOpenCombine)
+                                {
+                                    if (bagCellBoardCanvas.newGenerateCD[endPositionId - 1] > 0f)
+                                    {
+                                        if (bagCellBoardCanvas.cellProtectType[endPositionId - 1] == 1)
+                                        {
+                                            SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["warning_new_item_in_target_cell"].ToString(), 39, new Color(0.588f, 0.478f, 0.4f), new Vector3(0f, -90f, 0f), "", 0.5f));
+                                        }
+                                        else
+                                        {
+                                            COMsgbox.newMsgBoxList.Add(new MsgBox("……", SentenceBank.pack.sentences["warning_new_item_in_target_cell"].ToString(), SystemFunctionType.none, false));
+                                        }
+                                    }
+                                    else
+                                    {
+                                        if (!GameSlot.IsOpenAdvanceCombine)
+                                        {
+                                            upOrDown = 1;
+                                        }
+                                        else if (GameStatus.currentCombineMode != 0)
+                                        {
+                                            if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
+                                            {
+                                                upOrDown = 1;
+                                            }
+                                            else if (GameStatus.currentCombineMode == CombineBtnMode.feed_first)
+                                            {
+                                                upOrDown = 2;
+                                            }
+                                        }
+                                        CombineHintType hintType2 = MapDataLib.mdItemLib.GetNewItemId(itemId4, itemId5).hintType;
+                                        if (hintType2 == CombineHintType.combine || hintType2 == CombineHintType.none)
+                                        {
+                                            CombineTwoItem(startPositionId, endPositionId, upOrDown);
+                                        }
+                                        else if (GameSlot.IsOpenAdvanceCombine)
+                                        {
+                                            CombineTwoItem(startPositionId, endPositionId, upOrDown);
+                                        }
+                                        else
+                                        {
+                                            CombineTwoItem(startPositionId, endPositionId, 2);
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    GameStatus.itemPanelEffectList.Add(new ItemPanelEffect(ParticleEffectsType.dissolve, 0.2f, new Vector3(Random.Range(-210, 210), Random.Range(-300, 120), 0f)));
+                                    GameSound.PlaySystemSoundByMode(3);
+                                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["combine_not_open"].ToString(), 39, new Color(0.588f, 0.478f, 0.4f), new Vector3(0f, -90f, 0f), "", 0.5f));
+                                }
+                            }
+                        }
+                    }
+                }
+                else if (hasClickDown && GameSlot.IsOpenThrow)
+                {
+                    endPosition = Input.mousePosition;
+                    if (GameStatus.CurrentPlayMode == PlayMode.normal)
+                    {
+                        GameSlot.ToConfirmThrowItemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                        if (GameSlot.ToConfirmThrowItemOrderId <= 0)
+                        {
+                            Debug.Log("ToConfirmThrowItemOrderId<0");
+                            return;
+                        }
+                        _ = GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name;
+                        Debug.Log(GameSlot.ThrowLevel + "," + GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].ThrowLevel);
+                        if (GameSlot.ThrowLevel < GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].ThrowLevel)
+                        {
+                            SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["throw_not_open_lv2"].ToString(), 39, new Color(0.588f, 0.478f, 0.4f), new Vector3(0f, -90f, 0f), "", 0.5f));
+                            return;
+                        }
+                        else
+                        {
+                            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["confirm_throw_title"].ToString(), SentenceBank.pack.sentences["confirm_throw_sentence2"].ToString().Replace("$i", GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name), SystemFunctionType.confirmThrowItem, false));
+                        }
+                    }
+                    else
+                    {
+                        int itemOrderId3 = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                        if (itemOrderId3 < 0)
+                        {
+                            return;
+                        }
+                        int id2 = GameSlot.dataBag.item[itemOrderId3 - 1].id;
+                        int lv2 = GameSlot.dataBag.item[itemOrderId3 - 1].lv;
+                        string name2 = GameSlot.dataBag.item[itemOrderId3 - 1].Name;
+                        if (endPosition.y < 480f)
+                        {
+                            GameSlot.ToConfirmThrowItemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                            _ = GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name;
+                            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["confirm_throw_title"].ToString(), SentenceBank.pack.sentences["confirm_throw_sentence2"].ToString().Replace("$i", name2), SystemFunctionType.confirmThrowItem, false));
+                        }
+                        else if (endPosition.x <= 270f)
+                        {
+                            if ((MapDataLib.mdItemLib.item[id2 - 1].id == 80 || MapDataLib.mdItemLib.item[id2 - 1].id == 90) && GameSlot.dataBag.hero.GetMinLevelEquipId <= 0)
+                            {
+                                if (GameSlot.dataBag.hero.MaxEquipLv > 0)
+                                {
+                                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_fix_equip_maxout"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50f, 0f, 0f), "", 0.5f));
+                                    return;
+                                }
+                                else
+                                {
+                                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_fix_equip_none"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50f, 0f, 0f), "", 0.5f));
+                                    return;
+                                }
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsStoneItem)
+                            {
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                GameSlot.dataBag.hero.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(id2, lv2), Random.Range(2, 6), 0, true, 1f);
+                                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_throw_attack"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50f, 0f, 0f), "", 0.5f));
+                                GameSlot.dataBag.hero.GetPoison(dataItem);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsEquipment)
+                            {
+                                GameSlot.dataBag.ExchangeEquipment(-1, MapDataLib.mdItemLib.item[id2 - 1].EquipTypeInt, itemOrderId3);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsInstantItem && !MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            {
+                                DataItem dataItem2 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                GameSlot.dataBag.hero.RecoverFromFood(dataItem2, ThrowItemFromType.bag);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            {
+                                DataItem dataItem3 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.item[itemOrderId3 - 1].UseArrow();
+                                GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
+                                if (GameSlot.dataBag.item[itemOrderId3 - 1].lv == 0)
+                                {
+                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                }
+                                GameSlot.dataBag.hero.RemoveHP(10 + dataItem3.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
+                                UpdateCurrentItemValue(startPositionId);
+                                GameSlot.dataBag.hero.RecoverFromFood(dataItem3, ThrowItemFromType.bag);
+                                UpdateAbyssBasicValue();
+                            }
+                        }
+                        else if (endPosition.x > 270f && GameSlot.dataBag.IsMonsterAlive)
+                        {
+                            int currentMonsterId = GameSlot.dataBag.currentMonsterId;
+                            int monsterId = GameSlot.dataBag.CurrentAbyssStage.monsterList[currentMonsterId - 1];
+                            string name3 = MapDataLib.abyss.abyssHeroList[monsterId - 1].name;
+                            if (MapDataLib.mdItemLib.item[id2 - 1].IsStoneItem || MapDataLib.mdItemLib.item[id2 - 1].IsTrap)
+                            {
+                                DataItem dataItem4 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                GameSlot.dataBag.monster.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(id2, lv2), Random.Range(2, 6), 0, true, 1f);
+                                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_throw_attack"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(50f, 0f, 0f), "", 0.5f));
+                                GameSlot.dataBag.monster.GetPoison(dataItem4);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsEquipment)
+                            {
+                                GameSlot.dataBag.ExchangeEquipment(1, MapDataLib.mdItemLib.item[id2 - 1].EquipTypeInt, itemOrderId3);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsInstantItem && !MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            {
+                                DataItem dataItem5 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                if (MapDataLib.mdItemLib.item[id2 - 1].IsFoodOrPotion)
+                                {
+                                    COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_monster_pick_up_title"].ToString(), SentenceBank.pack.sentences["abyss_monster_pick_up_food"].ToString().Replace("n", name3).Replace("f", name2), SystemFunctionType.none, false));
+                                }
+                                GameSlot.dataBag.monster.RecoverFromFood(dataItem5, ThrowItemFromType.bag);
+                                UpdateAbyssBasicValue();
+                            }
+                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            {
+                                Debug.Log("throw enemy arrowbag");
+                                DataItem dataItem6 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
+                                GameSlot.dataBag.item[itemOrderId3 - 1].UseArrow();
+                                GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
+                                if (GameSlot.dataBag.item[itemOrderId3 - 1].lv == 0)
+                                {
+                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                }
+                                GameSlot.dataBag.monster.RemoveHP(10 + dataItem6.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
+                                GameSlot.dataBag.monster.RecoverFromFood(dataItem6, ThrowItemFromType.bag);
+                                UpdateCurrentItemValue(startPositionId);
+                                UpdateAbyssBasicValue();
+                            }
+                        }
+                    }
+                }
+                else if (hasClickDown && GameSlot.dataBag.GetItemOrderId(startPositionId) > 0)
+                {
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["throw_not_open"].ToString(), 39, new Color(0.588f, 0.478f, 0.4f), new Vector3(0f, -90f, 0f), "", 0.5f));
+                }
+                hasClickDown = false;
+            }
+        }
+        else
+        {
+            Input.GetMouseButtonUp(0);
+        }
+    }
+}

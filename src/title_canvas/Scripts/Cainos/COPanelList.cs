@@ -1,0 +1,559 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class COPanelList : MonoBehaviour
+{
+	private void Start()
+	{
+		this.imageCurtain = this.curtain.GetComponent<Image>();
+		this.btn_newGame_startPosition = this.btn_newGame.transform.localPosition;
+		this.readRushHintText = this.readRushHint.GetComponent<Text>();
+		this.btnReadModeText = this.btnReadMode.GetComponent<Text>();
+		this.missionCountDownTimeText = this.missionCountDownTime.GetComponent<Text>();
+		this.endingListMoreInfoBtnPositionBeforeZoom = this.endingListMoreInfoBtn.transform.localPosition;
+		for (int i = 1; i <= this.otherModePanel.Count; i++)
+		{
+			this.otherModePanel[i - 1].transform.localPosition = this.otherModePanelHidePosition[i - 1];
+		}
+		this.otherModeExitBack.transform.localScale = Vector3.zero;
+		for (int j = 1; j <= 6; j++)
+		{
+			this.bubbleArray[j - 1] = null;
+			this.bubbleUnitArray[j - 1] = null;
+		}
+		ColorUtility.TryParseHtmlString(this.std_color_str_1, out this.std_color_1);
+		ColorUtility.TryParseHtmlString(this.std_color_str_2, out this.std_color_2);
+		for (int l = 1; l <= 3; l++)
+		{
+			this.btn_combine_mode_image[l - 1] = this.btn_combine_mode[l - 1].GetComponent<Image>();
+			this.btn_combine_mode_str_text[l - 1] = this.btn_combine_mode_str[l - 1].GetComponent<Text>();
+		}
+		this.SwitchCombineMode(2);
+		ColorUtility.TryParseHtmlString(this.shop_color_str_1, out this.shop_color_1);
+		ColorUtility.TryParseHtmlString(this.shop_color_str_2, out this.shop_color_2);
+		this.shopTotalPanel.transform.localScale = Vector3.zero;
+		for (int m = 1; m <= 2; m++)
+		{
+			this.shopBtnImage[m - 1] = this.shopBtn[m - 1].GetComponent<Image>();
+			this.shopBtnIconImage[m - 1] = this.shopBtnIcon[m - 1].GetComponent<Image>();
+			this.shopBtnStrText[m - 1] = this.shopBtnStr[m - 1].GetComponent<Text>();
+		}
+		this.shopItemNameStrText = this.shopItemNameStr.GetComponent<Text>();
+		this.shopItemPriceStrText = this.shopItemPriceStr.GetComponent<Text>();
+		this.shopItemDescStrText = this.shopItemDescStr.GetComponent<Text>();
+		this.shopItemConfirmStrText = this.shopItemConfirmStr.GetComponent<Text>();
+		this.shopMoneyStrText = this.shopMoneyStr.GetComponent<Text>();
+		this.abyssShopCursorImage = this.abyssShopCursor.GetComponent<Image>();
+		this.saveLoadExitBtn.transform.localScale = Vector3.zero;
+		this.saveLoadTitleStartPosition = this.saveLoadTitle.transform.localPosition;
+		this.saveLoadTitleEndPosition = new Vector3(0f, 430f, 0f);
+		this.saveLoadTitleStrText = this.saveLoadTitleStr.GetComponent<Text>();
+		for (int n = 1; n <= 8; n++)
+		{
+			this.btnLoadSlotStartPosition[n - 1] = this.btnSaveLoadSlot[n - 1].transform.localPosition;
+			this.btnLoadSlotEndPosition[n - 1] = new Vector3(0f, this.btnSaveLoadSlot[n - 1].transform.localPosition.y, 0f);
+			this.btnSaveSlotStartPosition[n - 1] = new Vector3(this.btnLoadSlotStartPosition[n - 1].x, this.btnLoadSlotStartPosition[n - 1].y + 50f, 0f);
+			this.btnSaveSlotEndPosition[n - 1] = new Vector3(0f, this.btnLoadSlotStartPosition[n - 1].y + 50f, 0f);
+		}
+		for (int slot = 1; slot <= 7; slot++)
+		{
+			this.btnSaveLoadSlotBriefText[slot - 1] = this.btnSaveLoadSlotBrief[slot - 1].GetComponent<Text>();
+			this.btnSaveLoadSlotIdText[slot - 1] = this.btnSaveLoadSlotId[slot - 1].GetComponent<Text>();
+		}
+		this.saveSlotPageStrText = this.saveSlotPageStr.GetComponent<Text>();
+		this.saveAndLoadWhiteMaskImage = this.saveAndLoadWhiteMask.GetComponent<Image>();
+		this.pauseBack.transform.localScale = Vector3.zero;
+		this.pauseBackImage = this.pauseBack.GetComponent<Image>();
+		this.pauseBackImage.color = new Color(0f, 0f, 0f, 0f);
+		for (int pauseBtn = 1; pauseBtn <= 7; pauseBtn++)
+		{
+			this.btnsPausePosition[pauseBtn - 1] = this.btnsPause[pauseBtn - 1].transform.localPosition;
+		}
+		this.ResetPauseBtnsPosition(0);
+		this.defaultReadSpeedStrText = this.defaultReadSpeedStr.GetComponent<Text>();
+		this.pause_abyss_back.transform.localScale = Vector3.zero;
+		this.pause_abyss_back_image = this.pause_abyss_back.GetComponent<Image>();
+		this.pause_abyss_back_image.color = new Color(0f, 0f, 0f, 0f);
+		for (int abyssPauseBtn = 1; abyssPauseBtn <= 3; abyssPauseBtn++)
+		{
+			this.btnsAbyssPausePosition[abyssPauseBtn - 1] = this.btnsAbyssPause[abyssPauseBtn - 1].transform.localPosition;
+		}
+		this.ResetAbyssPauseBtnsPosition(0);
+		this.historySentencePara.transform.localPosition = new Vector3(-3f, -386.4f, 0f);
+		this.historySentenceParaText = this.historySentencePara.GetComponent<Text>();
+		this.appVersionInHistoryLayerText = this.appVersionInHistoryLayer.GetComponent<Text>();
+		this.historySentenceLayer.transform.localScale = Vector3.zero;
+		this.storyParagraphBackBack.transform.localScale = new Vector3(0f, 1f, 1f);
+		this.storyParaBack = GameObject.Instantiate<GameObject>(this.storyParaBackPrefab[0], this.storyParagraphBackLayer.transform);
+		this.storyParagraphStrText = this.storyParagraphStr.GetComponent<Text>();
+		this.storyParagraphTitleStrText = this.storyParagraphTitleStr.GetComponent<Text>();
+		this.storyParagraphStrText.text = "";
+		this.storyParagraphTitleStrText.text = "";
+		this.storyParagraphBackLayer.transform.localScale = new Vector3(0f, 1f, 1f);
+		this.currentMissionText = this.currentMission.GetComponent<Text>();
+		this.itemNameText = this.itemName.GetComponent<Text>();
+		this.itemLevelText = this.itemLevel.GetComponent<Text>();
+		this.itemDescText = this.itemDesc.GetComponent<Text>();
+		this.itemProgressValueText = this.itemProgressValue.GetComponent<Text>();
+		this.bagEnergyText = this.bagEnergyValue.GetComponent<Text>();
+		this.bagExpText = this.bagExpValue.GetComponent<Text>();
+		this.bagLvText = this.bagLv.GetComponent<Text>();
+		for (int titleIndex = 1; titleIndex <= this.autoForgeTitle.Length; titleIndex++)
+		{
+			this.autoForgeTitle[titleIndex - 1].transform.localPosition = new Vector3(999f, 0f, 0f);
+			this.autoForgeTitleText[titleIndex - 1] = this.autoForgeTitle[titleIndex - 1].GetComponent<Text>();
+		}
+		for (int hintIndex = 1; hintIndex <= this.dragHint.Count; hintIndex++)
+		{
+			this.dragHintText.Add(this.dragHint[hintIndex - 1].GetComponent<Text>());
+			this.dragHintBack[hintIndex - 1].transform.localScale = Vector3.zero;
+		}
+		this.bagEnergyText.text = "100/100";
+		this.bagExpText.text = "0/50";
+		this.bagEnergyBar.transform.localScale = new Vector3(0f, 1f, 1f);
+		this.bagExpBar.transform.localScale = new Vector3(0f, 1f, 1f);
+		this.versionStrText = this.versionStr.GetComponent<Text>();
+		GameStatus.hasLoadDisplay = true;
+		this.playingPanelMissionShowPosition = this.playingPanelMission.transform.localPosition;
+		this.playingPanelItemCellShowPosition = this.playingPanelItemCell.transform.localPosition;
+		this.playingPanelMissionHidePosition = this.playingPanelMissionShowPosition + new Vector3(540f, 0f, 0f);
+		this.playingPanelItemCellHidePosition = this.playingPanelItemCellShowPosition + new Vector3(-540f, 0f, 0f);
+		this.btnAutoForgeToEndStrText = this.btnAutoForgeToEndStr.GetComponent<Text>();
+		this.btnAutoDissolveToEndStrText = this.btnAutoDissolveToEndStr.GetComponent<Text>();
+		this.autoForgeTargetLvStrText = this.autoForgeTargetLvStr.GetComponent<InputField>();
+		this.autoDissolveTargetLvStrText = this.autoDissolveTargetLvStr.GetComponent<InputField>();
+		this.abyss_name_self_text = this.abyss_name_self.GetComponent<Text>();
+		this.abyss_hp_self_text = this.abyss_hp_self.GetComponent<Text>();
+		this.abyss_atk_self_text = this.abyss_atk_self.GetComponent<Text>();
+		this.abyss_name_enemy_text = this.abyss_name_enemy.GetComponent<Text>();
+		this.abyss_hp_enemy_text = this.abyss_hp_enemy.GetComponent<Text>();
+		this.abyss_atk_enemy_text = this.abyss_atk_enemy.GetComponent<Text>();
+		this.heroBodyImage = this.heroBody.GetComponent<Image>();
+		this.enemyBodyImage = this.enemyBody.GetComponent<Image>();
+		this.abyss_countDown_text = this.abyss_countDown.GetComponent<Text>();
+		this.abyss_stageName_text = this.abyss_stageName.GetComponent<Text>();
+		this.abyssSceneBackPicImage = this.abyssSceneBackPic.GetComponent<Image>();
+		for (int debuffIndex = 1; debuffIndex <= 2; debuffIndex++)
+		{
+			this.heroDebuffsLvText[debuffIndex - 1] = this.heroDebuffsLv[debuffIndex - 1].GetComponent<Text>();
+			this.monsterDebuffsLvText[debuffIndex - 1] = this.monsterDebuffsLv[debuffIndex - 1].GetComponent<Text>();
+			this.heroDebuffs[debuffIndex - 1].transform.localScale = Vector3.zero;
+			this.monsterDebuffs[debuffIndex - 1].transform.localScale = Vector3.zero;
+		}
+		this.heroErosionDefLvText = this.heroErosionDefLv.GetComponent<Text>();
+		this.monsterErosionDefLvText = this.monsterErosionDefLv.GetComponent<Text>();
+		this.heroErosionDef.transform.localScale = Vector3.zero;
+		this.monsterErosionDef.transform.localScale = Vector3.zero;
+		for (int buffIndex = 1; buffIndex <= 3; buffIndex++)
+		{
+			this.heroBuffsLvText[buffIndex - 1] = this.heroBuffsLv[buffIndex - 1].GetComponent<Text>();
+			this.monsterBuffsLvText[buffIndex - 1] = this.monsterBuffsLv[buffIndex - 1].GetComponent<Text>();
+			this.heroBuffsIconImage[buffIndex - 1] = this.heroBuffsIcon[buffIndex - 1].GetComponent<Image>();
+			this.monsterBuffsIconImage[buffIndex - 1] = this.monsterBuffsIcon[buffIndex - 1].GetComponent<Image>();
+			this.heroBuffsBarImage[buffIndex - 1] = this.heroBuffsBar[buffIndex - 1].GetComponent<Image>();
+			this.monsterBuffsBarImage[buffIndex - 1] = this.monsterBuffsBar[buffIndex - 1].GetComponent<Image>();
+			this.heroBuffs[buffIndex - 1].transform.localScale = Vector3.zero;
+			this.monsterBuffs[buffIndex - 1].transform.localScale = Vector3.zero;
+		}
+		this.abyss_hero_name_text = this.abyss_hero_name.GetComponent<Text>();
+		this.abyss_hero_weapon_info_text = this.abyss_hero_weapon_info.GetComponent<Text>();
+		this.abyss_hero_head_info_text = this.abyss_hero_head_info.GetComponent<Text>();
+		this.abyss_hero_body_info_text = this.abyss_hero_body_info.GetComponent<Text>();
+		this.abyss_hero_leg_info_text = this.abyss_hero_leg_info.GetComponent<Text>();
+		this.abyss_hero_foot_info_text = this.abyss_hero_foot_info.GetComponent<Text>();
+		this.abyss_hero_set_eat_alert_text = this.abyss_hero_set_eat_alert.GetComponent<Text>();
+		this.abyss_hero_set_equip_alert_text = this.abyss_hero_set_equip_alert.GetComponent<Text>();
+		this.abyss_hero_set_brief_window_text = this.abyss_hero_set_brief_window.GetComponent<Text>();
+		this.abyss_hero_weapon_power_hint_text = this.abyss_hero_weapon_power_hint.GetComponent<Text>();
+		this.abyss_rankinglist_order_list_text = this.abyss_rankinglist_order_list.GetComponent<Text>();
+		this.abyss_rankinglist_name_list_text = this.abyss_rankinglist_name_list.GetComponent<Text>();
+		this.abyss_rankinglist_stage_list_text = this.abyss_rankinglist_stage_list.GetComponent<Text>();
+		this.abyss_rankinglist_time_list_text = this.abyss_rankinglist_time_list.GetComponent<Text>();
+		this.abyss_roundTime_hint_text = this.abyss_roundTime_hint.GetComponent<Text>();
+		this.abyssFightUISettingPageIdText = this.abyssFightUISettingPageId.GetComponent<Text>();
+		this.abyssFightUISettingXText = this.abyssFightUISettingX.GetComponent<Text>();
+		this.abyssFightUISettingYText = this.abyssFightUISettingY.GetComponent<Text>();
+		this.abyssFightUISettingWidthText = this.abyssFightUISettingWidth.GetComponent<Text>();
+		this.abyssFightUISettingHeightText = this.abyssFightUISettingHeight.GetComponent<Text>();
+		this.surveyLayer.transform.localScale = Vector3.zero;
+		this.surveyLayer.transform.localPosition = Vector3.zero;
+		this.surveyQuestionText = this.surveyQuestion.GetComponent<Text>();
+		this.surveyPageIdText = this.surveyPageId.GetComponent<Text>();
+		for (int choiceIndex = 1; choiceIndex <= 9; choiceIndex++)
+		{
+			this.surveyChoiceStrText[choiceIndex - 1] = this.surveyChoiceStr[choiceIndex - 1].GetComponent<Text>();
+		}
+		this.playingBackLayer_mask_image = this.playingBackLayer_mask.GetComponent<Image>();
+		this.shousuText = this.shousu.GetComponent<Text>();
+	}
+
+	private void Update()
+	{
+		SuperTextBullet.Update();
+		if (!GameStatus.hasLoadAll)
+		{
+			if (GameStatus.hasLoadSlotData && GameStatus.hasLoadLanguage && GameStatus.hasLoadSound && GameStatus.hasLoadMapData && GameStatus.hasLoadDisplay)
+			{
+				this.shopBoardPanelCanvas = this.shopBoardPanel.GetComponent<COItemBoard>();
+				this.shopBoardPanelCanvas.InitDataBoard(GameSlot.shop);
+				this.bagCellBoardCanvas = this.bagCellBoard.GetComponent<COItemBoard>();
+				this.bagCellBoardCanvas.InitDataBoard(GameSlot.dataBag);
+				GameStatus.hasLoadAll = true;
+				GameStatus.CurrentSceneState = SceneState.title;
+				this.title.transform.localScale = new Vector3(1f, 1f, 1f);
+				this.playing.transform.localScale = new Vector3(0f, 1f, 1f);
+				this.CheckLayerNotHide();
+				if (LoadManager.isAllHeroOpenCheatOn)
+				{
+					TextBullet.printErrorInfoBullet("调试模式开启，不要发布此版本！");
+					TextBullet.printErrorInfoBullet("调试模式开启，不要发布此版本！");
+					TextBullet.printErrorInfoBullet("调试模式开启，不要发布此版本！");
+					GameSound.NewMusicPage(15);
+				}
+				if (this.isEditModeOn)
+				{
+					this.abyss_chooseList_panel.transform.localPosition = Vector3.zero;
+					this.abyss_chooseList_panel.transform.localScale = Vector3.one;
+					GameStatus.CurrentSceneState = SceneState.abyss_choose_ui_setting;
+					GameSound.NewMusicPage(1);
+				}
+			}
+		}
+		else
+		{
+			GameSlot.totalPlayingTime += Time.deltaTime;
+			GameSlot.currentRoundPlayingTime += Time.deltaTime;
+			this.Cheat();
+			this.CheckSystemOrderList();
+			this.CheckSystemOrderListOnTime();
+			if (Input.GetMouseButtonDown(0))
+			{
+				GameSlot.shousu_time.Add(Time.time);
+				if (GameSlot.shousu_time.Count > 10)
+				{
+					GameSlot.shousu_time.RemoveAt(0);
+					this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
+				}
+				if (GameSlot.ClickPerSecond >= 10f)
+				{
+					Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
+					SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true));
+					return;
+				}
+			}
+			this.UpdatePrePositionCD();
+			if (Input.GetMouseButton(0))
+			{
+				GameSlot.currentPlayingDragTime += Time.deltaTime;
+			}
+			else
+			{
+				GameSlot.currentPlayingDragTime = 0f;
+			}
+			if (GameStatus.CurrentSceneState == SceneState.abyss_start_count_down)
+			{
+				this.UpdateAbyssStartCountDown();
+				return;
+			}
+			else
+			{
+				if (GameStatus.CurrentSceneState != SceneState.playing || COMsgbox.IsMsgBoxOn)
+				{
+					GameSlot.currentPlayingDragTime = 0f;
+				}
+				if (GameStatus.CurrentSceneState == SceneState.playing || GameStatus.CurrentSceneState == SceneState.playing_infopanel || GameStatus.CurrentSceneState == SceneState.playing_story)
+				{
+					this.CheckCombineModePanelDisplay();
+					switch (GameStatus.CurrentPlayMode)
+					{
+					case PlayMode.story:
+						this.CheckUIHintDisplay();
+						break;
+					case PlayMode.abyss:
+						if (!COMsgbox.IsMsgBoxOn && GameSlot.currentPlayingDragTime < 0.1f)
+						{
+							GameSlot.totalAbyssPlayingTime += Time.deltaTime;
+							GameSlot.dataBag.currentAbyssRoundTime += Time.deltaTime;
+						}
+						this.panelLockHint.transform.localScale = new Vector3(0f, 1f, 1f);
+						if (!COMsgbox.IsMsgBoxOn && GameSlot.currentPlayingDragTime < 0.1f)
+						{
+							this.UpdateAbyssFight();
+						}
+						if (Input.GetKeyUp(KeyCode.S))
+						{
+							this.TrySuckWaterWithOutShake();
+						}
+						this.CheckShakeSuckWater();
+						break;
+					}
+					if (GameStatus.CurrentSceneState == SceneState.playing || GameStatus.CurrentSceneState == SceneState.playing_story)
+					{
+						if (!COMsgbox.IsMsgBoxOn)
+						{
+							if (GameStatus.canControl)
+							{
+								this.CheckBagCellClick();
+							}
+							if (GameSlot.currentPlayingDragTime < 0.1f)
+							{
+								if (GameStatus.CurrentSceneState == SceneState.playing)
+								{
+									this.EnergyRecover();
+									this.AutoCrystalForge();
+									this.PotionGenerate();
+									this.CopyItems();
+									this.AttackItem();
+									if (GameStatus.CurrentPlayMode == PlayMode.story)
+									{
+										this.SwitchPlayingBack();
+									}
+								}
+								if (GameStatus.CurrentPlayMode == PlayMode.story)
+								{
+									this.CheckMissionComplete();
+									this.UpdateShowStorySpeak();
+									this.CheckExitStoryParagraph();
+									this.UpdateShowStoryParagraph();
+									this.CheckEndingExitBtn();
+								}
+							}
+						}
+						this.CheckNumAndBarChange();
+					}
+					else if (GameStatus.CurrentSceneState == SceneState.playing_infopanel)
+					{
+						if (!COMsgbox.IsMsgBoxOn)
+						{
+							this.CheckPanelBtnDisplay();
+							if (GameStatus.CurrentPlayMode == PlayMode.story)
+							{
+								this.CheckMissionComplete();
+							}
+							if (GameSlot.IsOpenPanelRealTime)
+							{
+								this.EnergyRecover();
+								this.AutoCrystalForge();
+								this.PotionGenerate();
+								this.CopyItems();
+								this.AttackItem();
+							}
+						}
+						this.CheckNumAndBarChange();
+					}
+				}
+				if ((GameStatus.CurrentSceneState == SceneState.playing && this.storyParagraphBackBack.transform.localScale.x < 0.02f) || (GameStatus.CurrentSceneState == SceneState.playing_story && GameSlot.isStoryModePanelOn))
+				{
+					this.CheckMissionDisplay();
+				}
+				if (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy || GameStatus.CurrentSceneState == SceneState.abyss_shop_sell)
+				{
+					this.panelLockHint.transform.localScale = new Vector3(0f, 1f, 1f);
+					this.CheckCombineModePanelDisplay();
+					if (!COMsgbox.IsMsgBoxOn)
+					{
+						this.CheckShopCellClick();
+					}
+					this.UpdateShopCursor();
+				}
+				this.CheckClear();
+				this.CheckMobileZoomingEndingList();
+			}
+		}
+		if (!COMsgbox.IsMsgBoxOn)
+		{
+			this.CheckEscapeBtn();
+		}
+	}
+
+	private void UpdateAbyssStartCountDown()
+	{
+		GameStatus.stateReadyCDTime -= Time.deltaTime;
+		if (GameStatus.stateReadyCDTime <= 0f)
+		{
+			if (GameStatus.stateReadyShowCount <= 3)
+			{
+				SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.pack.sentences["ready_start"].ToString(), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false));
+				GameStatus.CurrentSceneState = SceneState.playing;
+				GameStatus.stateReadyShowCount = 0;
+			}
+		}
+		else if (GameStatus.stateReadyCDTime <= 1f)
+		{
+			if (GameStatus.stateReadyShowCount <= 2)
+			{
+				SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.pack.sentences["ready_count_down"].ToString().Replace("$n", "1"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false));
+				GameStatus.stateReadyShowCount++;
+			}
+		}
+		else if (GameStatus.stateReadyCDTime <= 2f && GameStatus.stateReadyShowCount <= 1)
+		{
+			SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SuperTextBulletType.rise, SentenceBank.pack.sentences["ready_count_down"].ToString().Replace("$n", "2"), 32, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -150f, 0f), "", 0.5f, false));
+			GameStatus.stateReadyShowCount++;
+		}
+	}
+
+	private void AutoCrystalForge()
+	{
+		float forgeInterval = 3f;
+		for (int i = 1; i <= 2; i++)
+		{
+			int totalAutoForge = GameSlot.dataBag.GetTotalAutoForge(i);
+			if (totalAutoForge > 0)
+			{
+				int pId = 0;
+				int orderId = 0;
+				if (i == 1)
+				{
+					pId = GameSlot.dataBag.item[0].pId;
+				}
+				else if (i == 2)
+				{
+					pId = GameSlot.dataBag.GetLeastLevelId();
+					if (pId == 0)
+					{
+						this.autoForgeTitle[2].transform.localPosition = new Vector3(999f, 0f, 0f);
+						continue;
+					}
+				}
+				this.autoForgeTitle[i - 1].transform.localPosition = this.bagCellBoardCanvas.cellCenterPosition[pId - 1] + new Vector3(0f, 130f + Mathf.Cos(Time.time * 4f) * 6f, 0f);
+				if (GameSlot.IsRecoverByReadMode)
+				{
+					GameSlot.autoForgeCD[i - 1] += Time.deltaTime + GameSlot.RealReadRushPower;
+				}
+				if (GameSlot.autoForgeCD[i - 1] >= forgeInterval)
+				{
+					GameSlot.autoForgeCD[i - 1] -= forgeInterval;
+					GameSlot.dataBag.GetItemId(pId);
+					orderId = GameSlot.dataBag.GetItemOrderId(pId);
+					int lv = GameSlot.dataBag.item[orderId - 1].lv;
+					if (GameStatus.CurrentSceneState != SceneState.playing_infopanel && GameStatus.CurrentSceneState != SceneState.playing)
+					{
+						return;
+					}
+					if (lv >= GameSlot.dataBag.bagLevel * 10)
+					{
+						this.autoForgeTitleText[i - 1].text = SentenceBank.pack.sentences["auto"].ToString() + "(" + SentenceBank.pack.sentences["fullLv"].ToString() + ")";
+						return;
+					}
+					this.autoForgeTitleText[i - 1].text = SentenceBank.pack.sentences["auto"].ToString();
+					this.ItemAddProgress(pId, totalAutoForge, true, false, false, -1, -1);
+					GameSlot.dataBag.boardHasChanged[pId - 1] = true;
+				}
+			}
+			else
+			{
+				this.autoForgeTitle[i - 1].transform.localPosition = new Vector3(9999f, 0f, 0f);
+			}
+		}
+	}
+
+	private void EnergyRecover()
+	{
+		int recoverInterval = 5;
+		if (GameSlot.IsRecoverByReadMode)
+		{
+			GameSlot.energyRecoverCD += Time.deltaTime + GameSlot.RealReadRushPower;
+		}
+		if (GameSlot.energyRecoverCD >= (float)recoverInterval)
+		{
+			GameSlot.energyRecoverCD -= (float)recoverInterval;
+			int energy = 5 + GameSlot.dataBag.GetTotalEnergyRecoverPlus();
+			this.BagAddEnergy(energy, false);
+		}
+	}
+
+	private void PotionGenerate()
+	{
+		for (int i = 1; i <= GameSlot.dataBag.item.Count; i++)
+		{
+			if (GameSlot.dataBag.item[i - 1].AttriTypeList.Contains(AttributeType.generatePotion))
+			{
+				if (GameSlot.IsRecoverByReadMode)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
+				}
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
+					if (firstEmptyPosition <= 0)
+					{
+						break;
+					}
+					this.CreateItem(10, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.generatePotion)[0], 0);
+					this.CellCoverProtect(firstEmptyPosition, 1);
+				}
+			}
+		}
+	}
+
+	private void CopyItems()
+	{
+		for (int i = 1; i <= GameSlot.dataBag.item.Count; i++)
+		{
+			if (GameSlot.dataBag.item[i - 1].AttriTypeList.Contains(AttributeType.copyItem))
+			{
+				if (GameSlot.IsRecoverByReadMode)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
+				}
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					int firstEmptyPosition = GameSlot.dataBag.GetFirstEmptyPosition();
+					if (firstEmptyPosition <= 0)
+					{
+						break;
+					}
+					int firstUnliveOrderId = GameSlot.dataBag.FirstUnliveOrderId;
+					this.CreateItem(firstUnliveOrderId, firstEmptyPosition, GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.copyItem)[0], 0);
+					this.CellCoverProtect(firstEmptyPosition, 1);
+				}
+			}
+		}
+	}
+
+	private void AttackItem()
+	{
+		for (int i = 1; i <= GameSlot.dataBag.item.Count; i++)
+		{
+			if (GameSlot.dataBag.item[i - 1].AttriTypeList.Contains(AttributeType.attack_unit_atk_value))
+			{
+				if (GameSlot.IsRecoverByReadMode)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
+				}
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					int firstUnattackPid = GameSlot.dataBag.FirstUnattackPid;
+					int damage = -GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_unit_atk_value)[0];
+					this.ItemAddProgress(firstUnattackPid, damage, true, false, true, -1, -1);
+				}
+			}
+			else if (GameSlot.dataBag.item[i - 1].AttriTypeList.Contains(AttributeType.attack_target_unit_atk_value))
+			{
+				if (GameSlot.IsRecoverByReadMode)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD += Time.deltaTime + GameSlot.RealReadRushPower;
+				}
+				if (GameSlot.dataBag.item[i - 1].generateCD > GameSlot.dataBag.item[i - 1].MaxGenerateCD)
+				{
+					GameSlot.dataBag.item[i - 1].generateCD -= GameSlot.dataBag.item[i - 1].MaxGenerateCD;
+					int targetValue = GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[1];
+					int targetAttackPid = GameSlot.dataBag.GetTargetAttackPid(targetValue);
+					int damage = -GameSlot.dataBag.item[i - 1].GetValueByAttribute(AttributeType.attack_target_unit_atk_value)[0];
+					this.ItemAddProgress(targetAttackPid, damage, true, false, true, -1, -1);
+				}
+			}
+		}
+	}
+
+	private void CellCoverProtect(int pId, int type = 1)
+	{
+		this.bagCellBoardCanvas.newGenerateCD[pId - 1] = 1f;
+		this.bagCellBoardCanvas.cellProtectType[pId - 1] = type;
+	}
+}
