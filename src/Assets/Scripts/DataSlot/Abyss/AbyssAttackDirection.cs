@@ -1,0 +1,6 @@
+//攻击方向
+public enum AbyssAttackDirection
+{
+    HeroToMonster,
+    MonsterToHero
+}

@@ -1,0 +1,6 @@
+//掉落或偷取
+public enum DropItemType
+{
+    drop,
+    steal
+}

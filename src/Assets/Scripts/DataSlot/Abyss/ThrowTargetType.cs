@@ -1,0 +1,7 @@
+//现在能投向哪一方
+public enum ThrowTargetType
+{
+    none,
+    self,
+    enemy
+}

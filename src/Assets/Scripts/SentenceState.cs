@@ -1,0 +1,7 @@
+//当前句子的状态
+public enum SentenceState
+{
+    readyToStart,
+    reading,
+    wait
+}

@@ -1,0 +1,6 @@
+//物品面板特效
+public enum ParticleEffectsType
+{
+    forge,
+    dissolve
+}
