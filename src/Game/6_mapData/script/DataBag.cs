@@ -1955,7 +1955,7 @@ public class DataBag {
     /// <param name="id"></param>
     /// <param name="lv"></param>
     /// <param name="exp"></param>
-    public int AddNewItem(int id, int lv, int exp) {
+    public int AddNewItem(int id, int lv, int exp = 0) {
         if (item.Count < 16) {
             int emptyPosition = GetFirstEmptyPosition();
             int orderId = GetInsertOrderId(emptyPosition);

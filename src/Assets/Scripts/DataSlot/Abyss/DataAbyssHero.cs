@@ -888,7 +888,7 @@ public class DataAbyssHero
     /// </summary>
     /// <param name="newId"></param>
     /// <param name="newLv"></param>
-    public DataAbyssHero(int newId, int newLv, int newSide)
+    public DataAbyssHero(int newId, int newLv, int newSide = 1)
     {
         Init();
         id = newId;
@@ -1093,7 +1093,7 @@ public class DataAbyssHero
         equip[equipPosition - 1].lv = 0;
     }
 
-    public void RemoveHP(int value, int equipPart, int fadeValue, bool isFadeEquip = true, float pctMultiple = 1f)
+    public void RemoveHP(int value, int equipPart, int fadeValue = 0, bool isFadeEquip = true, float pctMultiple = 1f)
     {
         if (value > 0)
         {
