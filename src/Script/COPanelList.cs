@@ -666,4 +666,268 @@ public partial class COPanelList : MonoBehaviour
         SystemFunctionType.clearSlot, false));
     }
     #endregion
+
+    #region 剧情播放：对话泡泡、全屏段落、任务
+
+    string storyParagraphPageStr = "";//当前段落页里已显示完的句子
+
+    //当前句子已显示的字数：按阅读时间(currentSentenceTime倒数到0)逐字出现，等待时全部显示
+    int ShownLength(int length)
+    {
+        if (GameSlot.currentSentenceState == SentenceState.wait || GameSlot.textFlowTime <= 0)
+        {
+            return length;
+        }
+        if (GameSlot.currentSentenceState == SentenceState.readyToStart)
+        {
+            return 0;
+        }
+        return Mathf.Max(0, Mathf.Min(length, Mathf.CeilToInt(length * (1 - GameSlot.currentSentenceTime / GameSlot.textFlowTime))));
+    }
+
+    //句子的进行：readyToStart出现 → reading按阅读速度显示文字 → wait句后等待（手动阅读时等点击）→ 下一句或跳转
+    private void UpdateShowStorySpeak()
+    {
+        MapStorySentence mss = GameSlot.current_mss;
+        if (GameSlot.currentSentenceState == SentenceState.readyToStart)
+        {
+            if (mss.sentenceType == 1 || mss.sentenceType == 5)
+            {
+                //新泡泡在最下面，旧泡泡各上移一行，第6个以上的消失
+                if (bubbleArray[5] != null)
+                {
+                    Destroy(bubbleArray[5]);
+                }
+                for (int i = 6; i >= 2; i--)
+                {
+                    bubbleArray[i - 1] = bubbleArray[i - 2];
+                    bubbleUnitArray[i - 1] = bubbleUnitArray[i - 2];
+                    if (bubbleArray[i - 1] != null)
+                    {
+                        bubbleUnitArray[i - 1].currentLine = i;
+                        bubbleUnitArray[i - 1].hint.transform.localScale = Vector3.zero;
+                        bubbleArray[i - 1].transform.localPosition = bubbleUnitArray[i - 1].startPosition + new Vector3(0, (i - 1) * bubbleHeight, 0);
+                    }
+                }
+                bubbleArray[0] = Instantiate(bubblePrefab[mss.diaBoxType - 1], LayerSpeakCenter.transform);
+                bubbleArray[0].transform.localPosition = startBubblePosition[mss.diaBoxType <= 2 ? 0 : 1];
+                bubbleUnitArray[0] = bubbleArray[0].GetComponent<SpeakBubbleUnit>();
+                bubbleUnitArray[0].StartAnimation(mss);
+            }
+            if (GameSlot.currentSentenceTime <= 0)//读档时接着存档里的时间
+            {
+                GameSlot.currentSentenceTime = GameSlot.textFlowTime;
+            }
+            GameSlot.currentSentenceState = SentenceState.reading;
+        }
+        else if (GameSlot.currentSentenceState == SentenceState.reading)
+        {
+            GameSlot.currentSentenceTime -= Time.deltaTime + GameSlot.RealReadRushPower;
+            if (GameSlot.currentSentenceTime <= 0)
+            {
+                GameSlot.currentSentenceState = SentenceState.wait;
+                GameSlot.currentSentenceTime = mss.msAfterSentence * 0.001f;
+            }
+        }
+        else
+        {
+            if (GameSlot.IsRealManualRead)
+            {
+                GameSlot.hasClickManualComplete = GameSlot.currentSentenceTime <= 0;//RushReadStory点击后为0
+            }
+            else
+            {
+                GameSlot.currentSentenceTime -= Time.deltaTime + GameSlot.RealReadRushPower;
+            }
+            if (GameSlot.currentSentenceTime > 0 || (mss.sentenceType == 4 && mss.waitMissionId == 0))
+            {
+                //还在等待；任务句等任务完成或失败时跳转
+            }
+            else if (GameSlot.HasSwitch)
+            {
+                GameSlot.CheckSwitchCase();
+                return;
+            }
+            else if (!GameSlot.justEndOfPart)
+            {
+                GameSlot.currentSentenceId++;
+                GameSlot.StartNewSentence();
+                return;
+            }
+            else if (mss.canAutoJump)
+            {
+                GameSlot.StoryJumpTo(mss.autoJumpTo.x, mss.autoJumpTo.y, mss.autoJumpTo.z);
+                GameSlot.StartNewSentence();
+                return;
+            }
+            //小段落结束而不自动跳转：等选择框或结局的操作
+        }
+        if ((mss.sentenceType == 1 || mss.sentenceType == 5) && bubbleUnitArray[0] != null)
+        {
+            bubbleUnitArray[0].sentenceText.text = bubbleUnitArray[0].fullStr.Substring(0, ShownLength(bubbleUnitArray[0].fullStr.Length));
+            bubbleUnitArray[0].hint.transform.localScale = (GameSlot.currentSentenceState == SentenceState.wait && GameSlot.IsRealManualRead && !GameSlot.hasClickManualComplete) ? Vector3.one : Vector3.zero;
+        }
+    }
+
+    //全屏段落：进入时展开面板（或换背景），同一背景的句子接在同一页，有说话者时说话者是标题
+    private void UpdateShowStoryParagraph()
+    {
+        MapStorySentence mss = GameSlot.current_mss;
+        if (GameSlot.toChangeFromPlayingToStory)
+        {
+            GameSlot.toChangeFromPlayingToStory = false;
+            StopCoroutine("StoryParagraphAnimationCRFull");
+            StopCoroutine("StoryParagraphAnimationCR");
+            StartCoroutine(storyParagraphBackBack.transform.localScale.x < 0.1f ? "StoryParagraphAnimationCRFull" : "StoryParagraphAnimationCR");
+        }
+        if (mss.sentenceType != 3)
+        {
+            return;
+        }
+        if (GameSlot.showParagraphTime == 0)
+        {
+            storyParagraphPageStr = GameSlot.toContinueStory ? storyParagraphStrText.text + "\n" : "";
+            if (!GameSlot.toContinueStory)
+            {
+                storyParagraphTitleStrText.text = "";
+            }
+        }
+        GameSlot.showParagraphTime += Time.deltaTime;
+        if (mss.speaker != "")
+        {
+            //标题按阅读速度出现，标题出完后正文整句出现
+            int n = ShownLength(mss.speaker.Length);
+            storyParagraphTitleStrText.text = mss.speaker.Substring(0, n);
+            storyParagraphStrText.text = storyParagraphPageStr + (n < mss.speaker.Length ? "" : mss.Sentence);
+        }
+        else
+        {
+            storyParagraphStrText.text = storyParagraphPageStr + mss.Sentence.Substring(0, ShownLength(mss.Sentence.Length));
+        }
+    }
+
+    //从游戏界面进入段落：清掉泡泡，背景换成该句的，整个段落面板展开
+    IEnumerator StoryParagraphAnimationCRFull()
+    {
+        ClearAllBubble();
+        Destroy(storyParaBack);
+        storyParaBack = Instantiate(storyParaBackPrefab[GameSlot.current_mss.diaBoxType - 1], storyParagraphBackLayer.transform);
+        for (float t = 0; t <= 1; t += Time.deltaTime * 2)
+        {
+            storyParagraphBackBack.transform.localScale = new Vector3(t, 1, 1);
+            storyParagraphBackLayer.transform.localScale = new Vector3(t, 1, 1);
+            yield return 0;
+        }
+        storyParagraphBackBack.transform.localScale = Vector3.one;
+        storyParagraphBackLayer.transform.localScale = Vector3.one;
+    }
+
+    //段落中换背景：背景层收起，换成该句的背景，再展开
+    IEnumerator StoryParagraphAnimationCR()
+    {
+        int backId = GameSlot.current_mss.diaBoxType;
+        for (float t = 1; t >= 0; t -= Time.deltaTime * 4)
+        {
+            storyParagraphBackLayer.transform.localScale = new Vector3(t, 1, 1);
+            yield return 0;
+        }
+        Destroy(storyParaBack);
+        storyParaBack = Instantiate(storyParaBackPrefab[backId - 1], storyParagraphBackLayer.transform);
+        for (float t = 0; t <= 1; t += Time.deltaTime * 4)
+        {
+            storyParagraphBackLayer.transform.localScale = new Vector3(t, 1, 1);
+            yield return 0;
+        }
+        storyParagraphBackLayer.transform.localScale = Vector3.one;
+    }
+
+    //段落后接着非段落的句子：收起段落面板，清空段落文字
+    private void CheckExitStoryParagraph()
+    {
+        if (GameSlot.toChangeFromStoryToPlaying)
+        {
+            GameSlot.toChangeFromStoryToPlaying = false;
+            StopCoroutine("StoryParagraphAnimationCRFull");
+            StopCoroutine("StoryParagraphAnimationCR");
+            storyParagraphBackBack.transform.localScale = new Vector3(0, 1, 1);
+            storyParagraphBackLayer.transform.localScale = new Vector3(0, 1, 1);
+            storyParagraphStrText.text = "";
+            storyParagraphTitleStrText.text = "";
+        }
+    }
+
+    private void ClearAllBubble()
+    {
+        for (int i = 1; i <= 6; i++)
+        {
+            if (bubbleArray[i - 1] != null)
+            {
+                Destroy(bubbleArray[i - 1]);
+            }
+            bubbleArray[i - 1] = null;
+            bubbleUnitArray[i - 1] = null;
+        }
+    }
+
+    //回到标题或结局树后，清掉故事界面留下的泡泡、段落和任务文字
+    private void CheckClear()
+    {
+        if (GameStatus.CurrentSceneState == SceneState.title || GameStatus.CurrentSceneState == SceneState.endinglist)
+        {
+            ClearAllBubble();
+            storyParagraphStrText.text = "";
+            storyParagraphTitleStrText.text = "";
+            currentMissionText.text = "";
+        }
+    }
+
+    //任务的完成（物品达到）与失败（限时到或物品没了）及跳转
+    private void CheckMissionComplete()
+    {
+        GameSlot.CheckMissionComplete();
+    }
+
+    //任务列表变了：显示当前任务，刚完成的显示勾，刚失败的显示叉
+    private void CheckMissionDisplay()
+    {
+        if (GameSlot.missionListChanged)
+        {
+            GameSlot.missionListChanged = false;
+            currentMissionText.text = GameSlot.GetMissionListStr();
+            missionCheck.transform.localScale = GameSlot.missionCheckedToShow ? Vector3.one : Vector3.zero;
+            missionFail.transform.localScale = GameSlot.missionFailedToShow ? Vector3.one : Vector3.zero;
+            GameSlot.missionCheckedToShow = false;
+            GameSlot.missionFailedToShow = false;
+        }
+    }
+
+    //任务栏和背包格从两边滑入
+    IEnumerator ShowPlayingUIItemAndMissionCR()
+    {
+        GameSlot.isHidingPanel = false;
+        for (float t = 0; t <= 0.5f; t += Time.deltaTime)
+        {
+            playingPanelMission.transform.localPosition = Vector3.Lerp(playingPanelMission.transform.localPosition, playingPanelMissionShowPosition, Mathf.Min(1, 10 * Time.deltaTime));
+            playingPanelItemCell.transform.localPosition = Vector3.Lerp(playingPanelItemCell.transform.localPosition, playingPanelItemCellShowPosition, Mathf.Min(1, 10 * Time.deltaTime));
+            yield return 0;
+        }
+        playingPanelMission.transform.localPosition = playingPanelMissionShowPosition;
+        playingPanelItemCell.transform.localPosition = playingPanelItemCellShowPosition;
+    }
+
+    //任务栏和背包格滑出两边
+    IEnumerator HidePlayingUIItemAndMissionCR()
+    {
+        GameSlot.isHidingPanel = true;
+        for (float t = 0; t <= 0.5f; t += Time.deltaTime)
+        {
+            playingPanelMission.transform.localPosition = Vector3.Lerp(playingPanelMission.transform.localPosition, playingPanelMissionHidePosition, Mathf.Min(1, 10 * Time.deltaTime));
+            playingPanelItemCell.transform.localPosition = Vector3.Lerp(playingPanelItemCell.transform.localPosition, playingPanelItemCellHidePosition, Mathf.Min(1, 10 * Time.deltaTime));
+            yield return 0;
+        }
+        playingPanelMission.transform.localPosition = playingPanelMissionHidePosition;
+        playingPanelItemCell.transform.localPosition = playingPanelItemCellHidePosition;
+    }
+
+    #endregion
 }
