@@ -187,7 +187,7 @@ public partial class COPanelList : MonoBehaviour
         return 0;
     }
 
-    void BagAddExp(int pId, int expValue, bool isAuto)
+    void BagAddExp(int pId, int expValue, bool isAuto = true)
     {
         if (GameSlot.dataBag.bagLevel < GameSlot.dataBag.MaxLevel)
         {

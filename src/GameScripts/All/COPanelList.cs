@@ -504,4 +504,63 @@ public partial class COPanelList : MonoBehaviour
             Input.GetMouseButtonUp(0);
         }
     }
+
+    //屏幕坐标（左下为原点）转为画布坐标（540x960中心为原点），再减去面板位置，返回中心在60像素内的格子位置1~16，没有为0
+    private int GetCellClickPosition(Vector3 screenPos)
+    {
+        COItemBoard board = (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy) ? shopBoardPanelCanvas : bagCellBoardCanvas;
+        Vector3 pos = new Vector3(screenPos.x - 270f, screenPos.y - 480f, 0f) - board.transform.localPosition;
+        for (int i = 1; i <= 16; i++)
+        {
+            if (Mathf.Abs(pos.x - board.cellCenterPosition[i - 1].x) <= 60f && Mathf.Abs(pos.y - board.cellCenterPosition[i - 1].y) <= 60f)
+            {
+                return i;
+            }
+        }
+        return 0;
+    }
+
+    //1=格子上半（合成），2=格子下半（喂养），不在格子上为0
+    private int GetUpOrDown(Vector3 screenPos)
+    {
+        int pId = GetCellClickPosition(screenPos);
+        if (pId == 0)
+        {
+            return 0;
+        }
+        COItemBoard board = (GameStatus.CurrentSceneState == SceneState.abyss_shop_buy) ? shopBoardPanelCanvas : bagCellBoardCanvas;
+        if (screenPos.y - 480f - board.transform.localPosition.y >= board.cellCenterPosition[pId - 1].y)
+        {
+            return 1;
+        }
+        return 2;
+    }
+
+    //合成方式按钮：1=pair，2=combine_first，3=feed_first
+    public void SwitchCombineMode(int mode)
+    {
+        GameStatus.currentCombineMode = (CombineBtnMode)(mode - 1);
+        for (int i = 1; i <= 3; i++)
+        {
+            btn_combine_mode_image[i - 1].color = (i == mode) ? std_color_1 : std_color_2;
+            btn_combine_mode_str_text[i - 1].color = (i == mode) ? std_color_2 : std_color_1;
+        }
+    }
+
+    //商店页签：1=买（商店面板），2=卖（背包面板，可存取开局布局）
+    public void SwitchShopMode(int mode)
+    {
+        GameStatus.CurrentSceneState = (mode == 1) ? SceneState.abyss_shop_buy : SceneState.abyss_shop_sell;
+        shopBoardPanel.transform.localScale = (mode == 1) ? Vector3.one : Vector3.zero;
+        shopRefreshBtn.transform.localScale = (mode == 1) ? Vector3.one : Vector3.zero;
+        abyssStartLayoutSaveBtn.transform.localScale = (mode == 2) ? Vector3.one : Vector3.zero;
+        abyssStartLayoutLoadBtn.transform.localScale = (mode == 2) ? Vector3.one : Vector3.zero;
+        for (int i = 1; i <= 2; i++)
+        {
+            shopBtnImage[i - 1].color = (i == mode) ? shop_color_1 : shop_color_2;
+            shopBtnIconImage[i - 1].color = (i == mode) ? shop_color_2 : shop_color_1;
+            shopBtnStrText[i - 1].color = (i == mode) ? shop_color_2 : shop_color_1;
+        }
+        UpdateShopItemInfo();
+    }
 }
