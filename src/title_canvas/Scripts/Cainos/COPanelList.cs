@@ -211,7 +211,7 @@ public partial class COPanelList : MonoBehaviour
 					TextBullet.printErrorInfoBullet("调试模式开启，不要发布此版本！");
 					GameSound.NewMusicPage(15);
 				}
-				if (this.isEditModeOn)
+				if (isEditModeOn)
 				{
 					this.abyss_chooseList_panel.transform.localPosition = Vector3.zero;
 					this.abyss_chooseList_panel.transform.localScale = Vector3.one;
