@@ -67,7 +67,12 @@ static class Scenes
                 Link(abyss, "heroChoosedPanel", Get(panelList, "heroChoosedPanelInAbyss"));
             }
 
-            // The ending tree: it zooms (COZoomingEndingTree) and holds the knot buttons (COEndingTree).
+            // The ending tree: it zooms (COZoomingEndingTree) and holds the knot buttons (COEndingTree);
+            // it sits in the ending list, which waits below the screen, and the list's more-info panel starts
+            // hidden, as the code leaves them when closed.
+            Inside(panelList, "endingList", "zoomingEndingTree");
+            ((GameObject)Get(panelList, "endingList")).transform.localPosition = new Vector3(0f, -960f, 0f);
+            ((GameObject)Get(panelList, "endingListMoreInfo")).transform.localScale = new Vector3(0f, 0f, 1f);
             var tree = (GameObject)Get(panelList, "zoomingEndingTree");
             Attach(tree, "COZoomingEndingTree");
             Attach(tree, "COEndingTree");
@@ -103,6 +108,11 @@ static class Scenes
     {
         switch (c.GetType().Name)
         {
+            case "COEndingList":
+                // The statistics texts are on the ending list's more-info panel.
+                foreach (string field in new[] { "completePctStr", "endingGotCountStr", "normalEndingCountStr", "eggEndingCountStr", "bigEndingCountStr", "toBeContinueCountStr" })
+                    ((GameObject)Get(c, field)).transform.SetParent(((GameObject)Get(panelList, "endingListMoreInfo")).transform);
+                break;
             case "HeroBar":
                 // The UI-rect editor's values sit in the bar's edit area (hidden unless edit mode).
                 Inside(c, "editArea", "settingX", "settingY", "settingWidth", "settingHeight");
