@@ -93,7 +93,7 @@ public class EndingTreeTests
     public void AnEndingReachedInTheStoryBringsTheTreeUpOnThatKnot()
     {
         string commands = GameHost.Boot + "click COPanelList.OpenEndingList\nframes 120\nclick COPanelList.TryStartGameFromKnot 104\nframes 5\nclick COMsgbox.ClickChoice 1\nframes 200\n"
-            + string.Concat(Enumerable.Repeat("click COPanelList.RushReadStory\nframes 120\n", 6)) + "frames 200\ntexts\n";
+            + string.Concat(Enumerable.Repeat("click COPanelList.RushReadStory\nframes 120\n", 6)) + "frames 200\nclick COMsgbox.ClickChoice 1\nclick COPanelList.OpenEndingListMoreInfoPanel\nframes 60\ntexts\n";
         var host = new GameHost().Run(commands);
         var texts = host.LastTexts();
         Assert.DoesNotContain("error:", host.Output);

@@ -16,7 +16,7 @@ public class GameHost
     public const string Boot = "frames 240\n";
 
     // New game, read to the first choice, go to the market, read to the first mission (make a yellow crystal):
-    // the bag is open, cell 2 holds a green crystal.
+    // the bag is open, cell 1 holds a green crystal.
     public const string ToFirstMission = Boot + "click COPanelList.FromTitleToPlaying_newgame\nframes 60\n"
         + "click COPanelList.RushReadStory\nframes 60\nclick COPanelList.RushReadStory\nframes 90\nclick COPanelList.RushReadStory\nframes 10\n"
         + "click COMsgbox.ClickChoice 1\nframes 120\nclick COMsgbox.ClickChoice 1\nframes 100\n"
