@@ -3361,6 +3361,7 @@ public class GameSlot
     public static void ClearStoryKnots(ClearStoryKnotsType type = ClearStoryKnotsType.ManualClear)
     {
         storyCompleteState = new StoryCompleteState();
+        PlayerPrefs.DeleteKey("storyCompleteState");
         currentRoundPlayingTime = 0;
 
         for (int i = 0; i <= 120; i++)
