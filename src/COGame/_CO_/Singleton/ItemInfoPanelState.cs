@@ -1,8 +1,8 @@
-//物品面板状态：普通、自动锻造、自动拆解、刚打开自动面板
+//物品面板状态：普通（just＝刚打开面板，同normal）、自动锻造、自动拆解
 public enum ItemInfoPanelState
 {
     normal,
-    just,
+    just = normal,
     auto_forge,
     auto_dissolve
 }
