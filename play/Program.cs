@@ -5,6 +5,8 @@
 //   click Class.Method [args] calls that public method on the first active object carrying a Class
 //                             (Class[n].Method: the n-th such object, from 1, e.g. HeroBar[3])
 //   mouse X Y, down [B], up [B], key NAME   input for the next frame
+//   type Class.field Method TEXT   sets the InputField text of the object in that field to TEXT, then
+//                             calls Class.Method, as the field's edit event does in the real scene
 //   texts                     prints every shown Text as "name: text", between "== texts" and "--"
 // A command that fails prints "error: ..." and the host goes on.
 using System;
@@ -76,6 +78,13 @@ static class Program
                 break;
             case "texts":
                 Player.PrintTexts(Console.Out);
+                break;
+            case "type":
+                int dot = words[1].LastIndexOf('.');
+                Component script = Scenes.FindComponent(words[1].Substring(0, dot), 1);
+                var field = (GameObject)script.GetType().GetField(words[1].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(script);
+                field.GetComponent<UnityEngine.UI.InputField>().text = string.Join(" ", words.Skip(3));
+                Click(words[1].Substring(0, dot) + "." + words[2], new string[0]);
                 break;
             default:
                 throw new ArgumentException("unknown command " + words[0]);
