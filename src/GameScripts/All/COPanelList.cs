@@ -380,7 +380,7 @@ public partial class COPanelList : MonoBehaviour
                     else
                     {
                         int itemOrderId3 = GameSlot.dataBag.GetItemOrderId(startPositionId);
-                        if (itemOrderId3 < 0)
+                        if (itemOrderId3 <= 0)
                         {
                             return;
                         }
