@@ -5,7 +5,7 @@ public class GameSound{
 
     public static int soundCount_forge = 16;
     public static int soundCount_system = 17;
-    public static int soundCount_story = 1;
+    public static int soundCount_story = 26;
     public static bool[] isSoundStart_forge;
     public static bool[] isSoundStart_system;
     public static bool[] isSoundStart_story;
