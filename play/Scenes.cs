@@ -99,6 +99,14 @@ static class Scenes
 
         // The five reward buttons of the cultivate panel.
         if (scripts.TryGetValue("COOtherFunction", out Component otherFunction)) AddObjects(otherFunction, "positiveBtnStr", 5);
+
+        // The weather's counts and speeds, set in the real scene's Inspector (left at 0, no effect and no
+        // sandstorm stone would ever appear or move).
+        if (scripts.TryGetValue("COWeather", out Component weather))
+            foreach (var (field, value) in new (string, object)[] { ("hotMaxCount", 20), ("snowMaxCount", 60), ("windTrailCount", 8),
+                ("windLeafCount", 6), ("windStoneCount", 5), ("windTrailSpeed", new Vector3(-400f, 0f, 0f)),
+                ("windLeafSpeed", new Vector3(-300f, -50f, 0f)), ("rotateSpeed", 180f), ("rainMaxCount", 60), ("rainOnGlassMaxCount", 15) })
+                Set(weather, field, value);
     }
 
     // The loader prefabs carry texture lists in the real game; their copies are made by LoadManager
