@@ -97,7 +97,9 @@ public class AbyssEntryJobTests
             "heroName: 猎人", "lv: Lv.1", "desc: 用弓箭远远射击的猎人，也会投掷物品", "lockDesc: 解锁条件：深渊最高到达第3层\\n（0/3）",
             "heroName: 商人", "lv: Lv.1", "desc: 走遍深渊的商人，每层都能找到商店", "lockDesc: 解锁条件：花费30枚金币解锁\\n（0/30）",
             "heroName: 药师", "lv: Lv.1", "desc: 随身调配药水的药师", "lockDesc: 解锁条件：完成问卷调查",
-        }, bars);
+        }, bars.Take(16));
+        // Then the monsters' bars (heroes 5-9), which no condition unlocks.
+        Assert.Equal(new[] { "史莱姆", "哥布林", "骷髅弓手", "石像鬼", "火龙" }, bars.Skip(16).Where(l => l.StartsWith("heroName:")).Select(l => l.Substring(10)));
         // Left by the button and by Escape: a hero bar no longer answers; entered again, it does.
         Assert.DoesNotContain(blocks[1], l => l.StartsWith("confirmBtnStr:"));
         Assert.DoesNotContain(blocks[2], l => l.StartsWith("confirmBtnStr:"));
