@@ -16,24 +16,11 @@ public class AbyssEntryJobTests
     const string ChooseTraveller = "click HeroBar[1].ChooseHero\nframes 60\n";
     const string Yes = "click COMsgbox.ClickChoice 1\nframes 10\n";
 
-    // The lines of each `texts` block, in order (names repeat across the hero bars).
-    static List<List<string>> Blocks(GameHost host)
-    {
-        var blocks = new List<List<string>>();
-        List<string> cur = null;
-        foreach (string line in host.Output.Split('\n').Select(l => l.TrimEnd('\r')))
-        {
-            if (line == "== texts") cur = new List<string>();
-            else if (line == "--" && cur != null) { blocks.Add(cur); cur = null; }
-            else cur?.Add(line);
-        }
-        return blocks;
-    }
 
     // name -> text of each block; for a name shown more than once (the chosen hero's panel and the bars) the first.
     static List<Dictionary<string, string>> Texts(GameHost host)
     {
-        return Blocks(host).Select(b =>
+        return host.Blocks().Select(b =>
         {
             var d = new Dictionary<string, string>();
             foreach (string l in b) { int i = l.IndexOf(": "); if (i > 0) d.TryAdd(l.Substring(0, i), l.Substring(i + 2)); }
@@ -89,7 +76,7 @@ public class AbyssEntryJobTests
     {
         var host = new GameHost().Run(ToAbyssList + "texts\nclick COPanelList.ExitAbyssModeChooseList\nframes 120\n" + ChooseTraveller + "texts\n"
             + EnterList + "key Escape\nframes 120\n" + ChooseTraveller + "texts\n" + EnterList + ChooseTraveller + "texts\n");
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var bars = blocks[0].Where(l => l.StartsWith("heroName:") || l.StartsWith("lv:") || l.StartsWith("desc:") || l.StartsWith("lockDesc:")).ToList();
         Assert.Equal(new[]
         {

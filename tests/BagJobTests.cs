@@ -27,19 +27,6 @@ public class BagJobTests
 
     static GameHost Play(string commands) => new GameHost { Env = { ["UNITY_RANDOM_SEED"] = "7" } }.Run(commands);
 
-    // Every line of each `texts` block (names repeat: bullets, item levels on the board).
-    static List<List<string>> Blocks(GameHost host)
-    {
-        var blocks = new List<List<string>>();
-        List<string> cur = null;
-        foreach (string line in host.Output.Split('\n').Select(l => l.TrimEnd('\r')))
-        {
-            if (line == "== texts") cur = new List<string>();
-            else if (line == "--" && cur != null) { blocks.Add(cur); cur = null; }
-            else cur?.Add(line);
-        }
-        return blocks;
-    }
 
     static int Count(List<string> block, string line) => block.Count(l => l == line);
 
@@ -67,7 +54,7 @@ public class BagJobTests
         var host = Play(First + Tap(450, 300) + "texts\n"
             + Drag(450, 300, 450, 420) + Panel(450, 420)     // cell 16 -> 12
             + F2 + Drag(210, 540, 450, 420) + Panel(210, 540)); // the copier (cell 6) onto the red crystal
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var texts = host.Texts();
         Assert.Contains("superTextBullet: -5", blocks[0]);
         Assert.Equal(2, Items(blocks[0]));
@@ -83,7 +70,7 @@ public class BagJobTests
             + "click COPanelList.SwitchCombineMode 3\n" + Drag(450, 300, 90, 690) + Panel(90, 660)   // feed first: upper half feeds
             + "click COPanelList.SwitchCombineMode 1\n" + Drag(330, 300, 90, 630) + Panel(90, 660)   // pair: lower half feeds
             + "click COPanelList.SwitchCombineMode 2\n" + Drag(210, 300, 90, 630) + "frames 60\ntexts\n"); // combine first: a yellow crystal, the mission is done
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var texts = host.Texts();
         Assert.Equal(("绿晶", "1/5"), (Shown(texts[0], "itemName"), Shown(texts[0], "itemProgressValue")));
         Assert.Equal(("绿晶", "2/5"), (Shown(texts[1], "itemName"), Shown(texts[1], "itemProgressValue")));
@@ -101,7 +88,7 @@ public class BagJobTests
             + string.Concat(Enumerable.Repeat(forge, 220)) + "frames 40\ntexts\n"   // 5+10+...+45 exp: level 10
             + "click COPanelList.Dissolve\nframes 40\ntexts\n" + Close
             + Tap(330, 300) + Tap(330, 300) + "click COPanelList.Dissolve\nframes 60\ntexts\n");
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var texts = host.Texts();
         Assert.Contains("superTextBullet: +1", blocks[0]);
         Assert.Contains("superTextBullet: -1", blocks[0]);
@@ -122,7 +109,7 @@ public class BagJobTests
             + Tap(450, 300) + Tap(450, 300) + "click COPanelList.AddForgeTargetLv 9\nclick COPanelList.TryForgeToEnd\n" // spends all energy
             + "click COPanelList.Forge\ntexts\nclick COPanelList.CloseInfoPanel\nframes 3\n"
             + "mouse 330 300\ndown\nframes 1\nup\nframes 40\ntexts\n");      // an empty cell: no crystal
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var texts = host.Texts();
         Assert.Equal(("药剂", "Lv.\\n10", "1"), (Shown(texts[0], "itemName"), Shown(texts[0], "itemLevel"), Shown(texts[0], "bagLv")));
         Assert.Contains("superTextBullet: 背包等级不足，无法继续锻造", blocks[0]);
@@ -163,7 +150,7 @@ public class BagJobTests
         var host = Play(First + Drag(90, 660, 270, 100) + "frames 40\ntexts\n"
             + Rain.Substring(First.Length) + Drag(90, 660, 270, 100) + "texts\n"
             + "click COMsgbox.ClickChoice 1\nframes 60\ntexts\n");
-        var blocks = Blocks(host);
+        var blocks = host.Blocks();
         var texts = host.Texts();
         Assert.Contains("superTextBullet: 丢弃功能尚未开放", blocks[0]);
         Assert.Equal(("丢弃物品", "确定要丢弃 怀表 吗？"), (Shown(texts[1], "msgBoxTitle"), Shown(texts[1], "msgBoxText")));

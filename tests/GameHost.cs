@@ -45,19 +45,29 @@ public class GameHost
         return this;
     }
 
-    // The shown texts of each `texts` command, in order, as name -> text.
+    // The lines of each `texts` command's block, in order (names may repeat: bars, cells, floating texts).
+    public List<List<string>> Blocks()
+    {
+        var blocks = new List<List<string>>();
+        List<string> cur = null;
+        foreach (string line in Output.Split('\n').Select(l => l.TrimEnd('\r')))
+        {
+            if (line == "== texts") cur = new List<string>();
+            else if (line == "--" && cur != null) { blocks.Add(cur); cur = null; }
+            else cur?.Add(line);
+        }
+        return blocks;
+    }
+
+    // The shown texts of each `texts` command, in order, as name -> text (the last of a repeated name).
     public List<Dictionary<string, string>> Texts()
     {
-        var result = new List<Dictionary<string, string>>();
-        Dictionary<string, string> cur = null;
-        foreach (var line in Output.Split('\n').Select(l => l.TrimEnd('\r')))
+        return Blocks().Select(b =>
         {
-            if (line == "== texts") { cur = new Dictionary<string, string>(); continue; }
-            if (line == "--" && cur != null) { result.Add(cur); cur = null; continue; }
-            int i = line.IndexOf(": ");
-            if (cur != null && i > 0) cur[line.Substring(0, i)] = line.Substring(i + 2);
-        }
-        return result;
+            var d = new Dictionary<string, string>();
+            foreach (string l in b) { int i = l.IndexOf(": "); if (i > 0) d[l.Substring(0, i)] = l.Substring(i + 2); }
+            return d;
+        }).ToList();
     }
 
     public Dictionary<string, string> LastTexts() => Texts().Last();
