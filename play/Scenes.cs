@@ -22,7 +22,6 @@ static class Scenes
     };
 
     static Component panelList;
-    static bool dataPicturesFilled;
 
     public static void BuildScene0()
     {
@@ -32,7 +31,6 @@ static class Scenes
     public static void BuildScene1()
     {
         Player.ComponentAdded = OnComponentAdded;
-        dataPicturesFilled = false;
         var scripts = new Dictionary<string, Component>();
         foreach (string name in rootScripts)
         {
@@ -126,15 +124,13 @@ static class Scenes
                 Inside(c, "editArea", "settingX", "settingY", "settingWidth", "settingHeight");
                 break;
             case "LoaderHeros":
-                AddTextures(c, "abyssHeroPic", Count(() => LoadManager.heroCount, HeroPictureCount), 256, 256);
-                FillDataPictures();
+                AddTextures(c, "abyssHeroPic", Math.Max(LoadManager.heroCount, HeroPictureCount()), 256, 256);
                 break;
             case "LoaderHeroPanels":
-                AddTextures(c, "abyssHeroPanel", Count(() => LoadManager.heroPanelCount, HeroPanelCount), 540, 300);
-                FillDataPictures();
+                AddTextures(c, "abyssHeroPanel", Math.Max(LoadManager.heroPanelCount, HeroPanelCount()), 540, 300);
                 break;
             case "LoaderItems":
-                AddTextures(c, "itemTextures", Count(() => LoadManager.itemCount, ItemTextureCount), 112, 112);
+                AddTextures(c, "itemTextures", Math.Max(LoadManager.itemCount, ItemTextureCount()), 112, 112);
                 FillDataPictures();
                 break;
         }
@@ -161,34 +157,14 @@ static class Scenes
     // (sentence scenePrefabSwitchInt[0]), as many as the data read needs.
     static void FillDataPictures()
     {
-        if (dataPicturesFilled || panelList == null) return;
-        dataPicturesFilled = true;
-        int stages = Count(() => 1, () =>
-        {
-            int max = 0;
-            foreach (MapDataAbyssStage stage in MapDataLib.abyss.stageList) max = Math.Max(max, stage.scenePicId);
-            return max;
-        });
+        int stages = 1;
+        foreach (MapDataAbyssStage stage in MapDataLib.abyss.stageList) stages = Math.Max(stages, stage.scenePicId);
         AddTextures(panelList, "abyssScenePrefab", stages, 540, 960);
 
-        int layers = Count(() => 1, () =>
-        {
-            int max = 0;
-            foreach (object sentence in MapStory.sentences)
-                if (Get(sentence, "scenePrefabSwitchInt") is IList ids && ids.Count > 0) max = Math.Max(max, System.Convert.ToInt32(ids[0]));
-            return max;
-        });
+        int layers = 1;
+        foreach (MapStorySentence sentence in MapStory.sentences) layers = Math.Max(layers, sentence.scenePrefabSwitchInt[0]);
         var list = (IList)Get(panelList, "playingBackLayer_list");
         AddObjects(panelList, "playingBackLayer_list", layers - list.Count);
-    }
-
-    // The larger of a count and what the data needs (0 when the data cannot be read).
-    static int Count(Func<int> given, Func<int> needed)
-    {
-        int a = 0, b = 0;
-        try { a = given(); } catch (Exception) { }
-        try { b = needed(); } catch (Exception) { }
-        return Math.Max(a, b);
     }
 
     // ---- reflection helpers ----

@@ -21,10 +21,7 @@ public class StoryJobTests
         .ToDictionary(g => g.Key, g => g.Last().Substring(g.Key.Length + 1));
 
     // Each `texts` block as printed ("name: text" lines).
-    static List<string> Screens(GameHost host)
-    {
-        return host.Output.Replace("\r", "").Split("== texts\n").Skip(1).Select(b => b.Substring(0, b.IndexOf("\n--"))).ToList();
-    }
+    static List<string> Screens(GameHost host) => host.Blocks().Select(b => string.Join("\n", b)).ToList();
 
     static GameHost Run(string commands)
     {
