@@ -1,6 +1,6 @@
 // The start (`dotnet run --project play`): does the Unity player's part for the game's scripts.
 // It loads scene 0 (PreLoad, which loads scene 1), then reads commands from standard input, one a
-// line, until it ends (see /work/shared/DESIGN.md):
+// line, until it ends (the README's table of commands):
 //   frames N                  runs N frames
 //   click Class.Method [args] calls that public method on the first active object carrying a Class
 //                             (Class[n].Method: the n-th such object, from 1, e.g. HeroBar[3])

@@ -98,6 +98,15 @@ static class Scenes
         // The five reward buttons of the cultivate panel.
         if (scripts.TryGetValue("COOtherFunction", out Component otherFunction)) AddObjects(otherFunction, "positiveBtnStr", 5);
 
+        // The sound manager's clips, set in the real scene's Inspector: blank one-second clips named
+        // "forge_1", "music_1", ... (the sounds are logged by name when played).
+        if (scripts.TryGetValue("SoundManager", out Component sound))
+            foreach (string field in new[] { "forgeClip", "systemClip", "storyClip", "musicClip" })
+            {
+                var clips = (AudioClip[])Get(sound, field);
+                for (int i = 0; i < clips.Length; i++) clips[i] = AudioClip.Create(field.Replace("Clip", "_") + (i + 1), 44100, 1, 44100, false);
+            }
+
         // The weather's counts and speeds, set in the real scene's Inspector (left at 0, no effect and no
         // sandstorm stone would ever appear or move).
         if (scripts.TryGetValue("COWeather", out Component weather))

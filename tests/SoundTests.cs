@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,12 @@ public class SoundTests
         GameSound.volume_music = 50;
         MapDataLib.musicBox = new MapDataMusic("<musicManager><musicBox>标题,2,0.8,0,f,0,0.5</musicBox><musicBox>结局,5,1,-1,f,0,0.5</musicBox><musicBox>重来,9,1,0,t,1,0</musicBox></musicManager>");
         var manager = new GameObject("soundManager").AddComponent<SoundManager>();
+        // The clips the scene sets in the Inspector: blank, named "forge_1", "music_1", ...
+        foreach (string field in new[] { "forgeClip", "systemClip", "storyClip", "musicClip" })
+        {
+            var clips = (AudioClip[])typeof(SoundManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
+            for (int i = 0; i < clips.Length; i++) clips[i] = AudioClip.Create(field.Replace("Clip", "_") + (i + 1), 44100, 1, 44100, false);
+        }
         Player.RunFrame();
         return manager;
     }

@@ -6,7 +6,7 @@ public class SoundManager : MonoBehaviour
 
     [SerializeField] GameObject soundClipPrefab;//一次性音效，带SoundClipUnit和AudioSource，播完自毁
     [SerializeField] AudioSource[] musicSource = new AudioSource[GameSound.musicCount];//每条音轨一个，一直循环播放，音乐盒决定各轨音量和声像
-    //音频在真实场景中由Inspector填入；这里没有音频文件，Awake中生成空白占位音频（名如"forge_1"）
+    //音频在场景中由Inspector填入（名如"forge_1"）
     [SerializeField] AudioClip[] forgeClip = new AudioClip[GameSound.soundCount_forge];
     [SerializeField] AudioClip[] systemClip = new AudioClip[GameSound.soundCount_system];
     [SerializeField] AudioClip[] storyClip = new AudioClip[GameSound.soundCount_story];
@@ -20,11 +20,6 @@ public class SoundManager : MonoBehaviour
 
     void Awake()
     {
-        for (int i = 1; i <= GameSound.soundCount_forge; i++) { forgeClip[i - 1] = AudioClip.Create("forge_" + i, 44100, 1, 44100, false); }
-        for (int i = 1; i <= GameSound.soundCount_system; i++) { systemClip[i - 1] = AudioClip.Create("system_" + i, 44100, 1, 44100, false); }
-        for (int i = 1; i <= GameSound.soundCount_story; i++) { storyClip[i - 1] = AudioClip.Create("story_" + i, 44100, 1, 44100, false); }
-        for (int i = 1; i <= GameSound.musicCount; i++) { musicClip[i - 1] = AudioClip.Create("music_" + i, 44100, 1, 44100, false); }
-
         GameSound.isSoundStart_forge = new bool[GameSound.soundCount_forge];
         GameSound.isSoundStart_system = new bool[GameSound.soundCount_system];
         GameSound.isSoundStart_story = new bool[GameSound.soundCount_story];
