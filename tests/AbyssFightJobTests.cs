@@ -111,6 +111,23 @@ public class AbyssFightJobTests
     }
 
     [Fact]
+    public void KillingTheLastMonsterOfTheLastStageEndsTheRunOnceWithOneRecordAndOnePayment()
+    {
+        var host = Host(SavedRun(6, 3, 1, 130, 1, "1#1#0#1#0", "22#30#0#1#0"))
+            .Run(Continue + "frames 1200\ntexts\n" + Yes + "frames 10\ntexts\n" + Yes + "frames 100\ntexts\n");
+        var t = host.Texts();
+        Assert.Equal("第6层通关", t[0]["msgBoxTitle"]);
+        Assert.Equal("已通关当前版本（1.0）的全部层数！", t[1]["msgBoxTitle"]);
+        Assert.Equal("6\\n", t[1]["abyss_rankinglist_stage_list"]);
+        Assert.Equal("-9/240", t[1]["abyss_hp_enemy"]);
+        Assert.Equal("经验+10,旅人从1级升到了2级", t[2]["msgBoxText"]);
+        Assert.Single(host.Errors.Split('\n'), l => l.StartsWith("addExp ="));
+        Assert.StartsWith("1#1#6#", Prefs(host)["AbyssRecordListStr2"].GetString());
+        Assert.DoesNotContain(",", Prefs(host)["AbyssRecordListStr2"].GetString());
+        Assert.DoesNotContain("Exception", host.Errors);
+    }
+
+    [Fact]
     public void StealingTakesFromAPresentMonsterThenWaitsForItsCoolDown()
     {
         var host = Host().Run(Start + "click COPanelList.AbyssStealEnemy\nframes 60\ntexts\n" + Skip + "frames 10\n"

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 public class COMsgbox : MonoBehaviour
 {
     public static List<MsgBox> newMsgBoxList = new List<MsgBox>();
-    public static bool IsMsgBoxOn = false;
+    public static bool IsMsgBoxOn { get { return isShown || newMsgBoxList.Count > 0; } }//框显示中或等待显示
+    static bool isShown = false;
 
     [SerializeField]
     GameObject msgBox;
@@ -27,7 +28,7 @@ public class COMsgbox : MonoBehaviour
 
     void Update()
     {
-        if (!IsMsgBoxOn && newMsgBoxList.Count > 0)
+        if (!isShown && newMsgBoxList.Count > 0)
         {
             currentMsgBox = newMsgBoxList[0];
             newMsgBoxList.RemoveAt(0);
@@ -44,7 +45,7 @@ public class COMsgbox : MonoBehaviour
     //第i个按钮（从1开始）
     public void ClickChoice(int i)
     {
-        if (!IsMsgBoxOn || i > currentMsgBox.btnOrderList.Count)
+        if (!isShown || i > currentMsgBox.btnOrderList.Count)
         {
             return;
         }
@@ -65,6 +66,6 @@ public class COMsgbox : MonoBehaviour
         {
             msgBoxBtn[i - 1].transform.localScale = isOn && i <= currentMsgBox.btnStrList.Count ? Vector3.one : Vector3.zero;
         }
-        IsMsgBoxOn = isOn;
+        isShown = isOn;
     }
 }
