@@ -194,6 +194,16 @@ public class AbyssFightJobTests
     }
 
     [Fact]
+    public void TheBriefWindowSwitchShowsItsOwnStateNotTheVibrations()
+    {
+        const string Brief = "click COPanelList.ChangeHeroSettingBriefWindow\nframes 2\ntexts\n";
+        var host = Host().Run(Start + "key Escape\nframes 40\n" + Brief + "click COPanelList.ChangeHeroSettingVibration\nframes 2\ntexts\n" + Brief);
+        var t = host.Texts();
+        Assert.Equal(new[] { "关", "关", "开" }, t.Select(x => x["abyss_hero_set_brief_window"]));
+        Assert.DoesNotContain("Exception", host.Errors);
+    }
+
+    [Fact]
     public void PausingStopsTheFightAndARestartFromThePauseBeginsAgainAtTheMerchant()
     {
         var host = Host().Run(Start + Skip + "frames 120\nclick COPanelList.ClickPauseBtnInAbyss\nframes 30\ntexts\nframes 300\ntexts\n"

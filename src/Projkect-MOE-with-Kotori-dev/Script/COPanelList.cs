@@ -385,7 +385,7 @@ public partial class COPanelList:MonoBehaviour
     {
         abyss_hero_set_eat_alert_text.text = GameSlot.Abyss_hero_eat_alert_str;
         abyss_hero_set_equip_alert_text.text = GameSlot.Abyss_hero_equip_alert_str;
-        abyss_hero_set_brief_window_text.text = GameSlot.IsVibrationOn_str;
+        abyss_hero_set_brief_window_text.text = GameSlot.IsEquipBriefInfoWindowOn_str;
     }
 
     /// <summary>
