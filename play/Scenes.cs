@@ -98,6 +98,22 @@ static class Scenes
         // The five reward buttons of the cultivate panel.
         if (scripts.TryGetValue("COOtherFunction", out Component otherFunction)) AddObjects(otherFunction, "positiveBtnStr", 5);
 
+        // The settings' three volume bars (forge, music, other), one above the other in the settings
+        // panel, each holding its mark: with both centres at 0 the bars span screen x 160..380 at y 580,
+        // 480 and 380.
+        if (scripts.TryGetValue("COTitleSetting", out Component titleSetting))
+        {
+            Inside(titleSetting, "otherFunctionCenter", "settingCenter");
+            var bars = (GameObject[])Get(titleSetting, "volume_bar");
+            var marks = (GameObject[])Get(titleSetting, "volume_rect");
+            for (int i = 0; i < bars.Length; i++)
+            {
+                bars[i].transform.SetParent(((GameObject)Get(titleSetting, "settingCenter")).transform);
+                bars[i].transform.localPosition = new Vector3(0f, 100f - 100f * i, 0f);
+                marks[i].transform.SetParent(bars[i].transform);
+            }
+        }
+
         // The sound manager's clips, set in the real scene's Inspector: blank one-second clips named
         // "forge_1", "music_1", ... (the sounds are logged by name when played).
         if (scripts.TryGetValue("SoundManager", out Component sound))

@@ -48,6 +48,11 @@ public class COTitleSetting : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (GameStatus.CurrentSceneState == SceneState.title_other_function)
+        {
+            CheckVolumeValueUpdate();
+            UpdateSoundSetting();
+        }
     }
 
     private void CheckVolumeValueUpdate()
@@ -85,6 +90,7 @@ public class COTitleSetting : MonoBehaviour
                         }
                         CheckVolumeValueUpdate();
                         SoundManager.isSoundSettingChangedFromTitle = true;
+                        GameSlot.SaveSetting();
                         return;
                     }
                 }
