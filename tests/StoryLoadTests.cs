@@ -92,4 +92,33 @@ public class StoryLoadTests
         Load("1,1,1,1,1,猫,喵。\r\n1,1,3,1,1,猫,喵喵。\r\n");
         Assert.Equal(3, MapStory.errorId);
     }
+
+    // Stopped before the last line, or with no line at all, the load reports its error code instead of throwing.
+    [Fact]
+    public void AStoryStoppedEarlyOrEmptyReportsItsError()
+    {
+        Load("1,1,1,1,1,猫,喵。\r\n1,1,3,1,1,猫,喵喵。\r\n1,1,3,1,1,猫,喵。\r\n");
+        Assert.Equal(3, MapStory.errorId);
+        Load("");
+        Assert.Equal(1, MapStory.errorId);
+    }
+
+    // The skip to a knot's first mission: an item that a full bag cannot take jumps to the sentence's part, whose first
+    // sentence is read next, not the case sentence just before that part.
+    [Fact]
+    public void AnItemThatAFullBagCannotTakeJumpsToThePartOfItsSentence()
+    {
+        MapDataLib.Load(File.ReadAllText(AppContext.BaseDirectory + "/StreamingAssets/chinese_mapdata.xml"));
+        Load("1,1,1,1,1,猫,喵。,50,1000,11111,5,1,1,0,0,1#1#3|0#0#0,,,1#1\r\n1,1,2,1,1,猫,有红晶吗？,50,1000,11111,5,1,1,0,0,1#1#2|1#1#2,1#1\r\n"
+            + "1,1,3,1,1,猫,放不下了。,50,1000,11111\r\n1,1,3,1,1,猫,喵喵。,50,1000,11111\r\n");
+        DataBag bag = GameSlot.dataBag;
+        GameSlot.dataBag = new DataBag();
+        for (int i = 1; i <= 16; i++) GameSlot.dataBag.AddItemBySystem(1, 1);
+        GameSlot.readWrongStory = false;
+        SentencePosition p = MapStory.GetFirstMissionId(1, 1, 1);
+        GameSlot.dataBag = bag;
+        Assert.False(GameSlot.readWrongStory);
+        Assert.Equal(3, p.smallPartId);
+        Assert.Equal(1, p.sentenceId);
+    }
 }

@@ -175,6 +175,16 @@ public class MapStory
 			}
 		}
 
+		//解析中途停止或没有句子时，保留错误码，不再标记末句与检查
+		if (sentences.Count < MaxSentenceId || sentences.Count == 0)
+		{
+			if (errorId == 0)
+			{
+				errorId = 1;//1故事文字错误
+			}
+			return;
+		}
+
 		sentences[MaxSentenceId - 1].isEndOfTimeLine = true;
 		sentences[MaxSentenceId - 1].isEndOfKnot = true;
 		sentences[MaxSentenceId - 1].isEndSentence = true;
@@ -480,7 +490,7 @@ public class MapStory
 		{
 			//record read error
 			GameSlot.readWrongStory = true;
-			tempIndex = partStartId[1][0][0];
+			tempIndex = partStartId[0][0][0];
 			return sentences[tempIndex - 1];
 		}
 	}
@@ -558,8 +568,8 @@ public class MapStory
 					}
 				}
 
-				//chamge orderId by defaultCase
-				if (sentences[tempIndex - 1 + orderId - 1].caseItemIdList.Count > 0)
+				//chamge orderId by defaultCase（放不下道具已跳转时orderId为0，不再看跳转前的句子）
+				if (orderId > 0 && sentences[tempIndex - 1 + orderId - 1].caseItemIdList.Count > 0)
 				{
 					//get start pos way1
 					if (GameSlot.dataBag.HasItemGroupByOr(
