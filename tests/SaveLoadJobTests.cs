@@ -87,6 +87,23 @@ public class SaveLoadJobTests
         Assert.Equal("1", t[2]["lvStr"]);
     }
 
+    // A save string on a sentence with '&' (a choice's options and their parts) reads back at that sentence (in process).
+    [Fact]
+    public void ASaveOnAChoiceSentenceReadsBackThere()
+    {
+        string dir = System.AppContext.BaseDirectory + "/StreamingAssets/chinese_";
+        SentenceBank.LoadData(System.IO.File.ReadAllText(dir + "pack.txt"));
+        MapDataLib.Load(System.IO.File.ReadAllText(dir + "mapdata.xml"));
+        MapStory.Load(System.IO.File.ReadAllText(dir + "story.txt"));
+        GameStatus.CurrentPlayMode = PlayMode.story;
+        GameSlot.currentStoryTimeLine = GameSlot.currentStoryKnot = GameSlot.currentStoryPartSmall = 1;
+        GameSlot.currentSentenceId = 6;
+        GameSlot.current_mss = MapStory.GetSentence(1, 1, 1, 6);
+        Assert.Contains("&", GameSlot.current_mss.Sentence);
+        GameSlot.LoadProgressSlotStr(GameSlot.ProgressSlotStr);
+        Assert.Equal((1, 1, 6), (GameSlot.currentStoryKnot, GameSlot.currentStoryPartSmall, GameSlot.currentSentenceId));
+    }
+
     [Fact]
     public void ClearingAllStoryProgressEmptiesEverySlotAndStaysCleared()
     {

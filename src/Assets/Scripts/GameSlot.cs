@@ -591,7 +591,7 @@ public class GameSlot
             result += GameSound.volume_forge + "," +
                 GameSound.volume_music + "," +
                 GameSound.volume_other;
-            result += "," + defaultReadSpeed;
+            result += "," + defaultReadSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture);
             result += "," + isForgeEffectOn.ToString();
 
             return result;
@@ -617,7 +617,7 @@ public class GameSlot
             GameSound.volume_other = int.Parse(settingStrs[5]);
             if (settingStrs.Length > 6)
             {
-                defaultReadSpeed = float.Parse(settingStrs[6]);
+                defaultReadSpeed = float.Parse(settingStrs[6], System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -3232,7 +3232,7 @@ public class GameSlot
             result += dataBag.DataStr;
             if (GameStatus.CurrentPlayMode == PlayMode.story)
             {
-                result += "<knotName>" + MapDataLib.storyKnots.title[currentStoryTimeLine - 1][currentStoryKnot - 1] + "</knotName>";
+                result += "<knotName>" + System.Security.SecurityElement.Escape(MapDataLib.storyKnots.title[currentStoryTimeLine - 1][currentStoryKnot - 1]) + "</knotName>";
                 result += "<currentStoryTimeLine>" + currentStoryTimeLine + "</currentStoryTimeLine>";
                 result += "<currentStoryKnot>" + currentStoryKnot + "</currentStoryKnot>";
                 result += "<currentStoryPartSmall>" + currentStoryPartSmall + "</currentStoryPartSmall>";
@@ -3244,11 +3244,11 @@ public class GameSlot
                     result += "<throwId>" + manualThrowOutItem[i - 1].x + "</throwId>";
                     result += "<throwLv>" + manualThrowOutItem[i - 1].y + "</throwLv>";
                 }
-                result += "<checkString>" + current_mss.Sentence + "</checkString>";
+                result += "<checkString>" + System.Security.SecurityElement.Escape(current_mss.Sentence) + "</checkString>";
             }
             else
             {
-                result += "<knotName>" + dataBag.CurrentAbyssStage.name + "</knotName>";
+                result += "<knotName>" + System.Security.SecurityElement.Escape(dataBag.CurrentAbyssStage.name) + "</knotName>";
             }
 
             result += "</ProgressSlot>";
