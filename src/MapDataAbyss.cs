@@ -322,7 +322,7 @@ public class MapDataAbyssHero
         atkTimeBonusCoefList = MyStrFunc.GetSplitFloatByChar(otherFightAttriStr[6],'|');
         specialSkill = (HeroSpecialSkill)int.Parse(otherFightAttriStr[7]);
 
-        atkDelta = float.Parse( dataList[7]);
+        atkDelta = float.Parse( dataList[7], System.Globalization.CultureInfo.InvariantCulture);
 
         unlockCaseStr = dataList[8];
         List<int> unlockCase = MyStrFunc.GetSplitIntByChar(unlockCaseStr, '#');
@@ -451,8 +451,8 @@ public class MapDataAbyssHero
                 + ",expBarColor="+expBarColor
                 + ",chooseUIRect=" + chooseUIRect
                 + ",fightUIRect=" + fightUIRect
-                + ",otherfightattri = " + otherFightAttriStr
-                + ",otherEconomicAttriStr = " + otherEconomicAttriStr;
+                + ",otherfightattri = " + string.Join("#", otherFightAttriStr)
+                + ",otherEconomicAttriStr = " + string.Join("#", otherEconomicAttriStr);
 
             return outputStr;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using Xunit;
@@ -71,6 +72,30 @@ public class MapDataTests
         {
             Assert.InRange(item[i - 1].picIdList[0], 1, LoadManager.itemCount);
         }
+    }
+
+    [Fact]
+    public void AnItemReadsBackFromItsOutputAndAReloadKeepsEachListOnce()
+    {
+        Assert.All(MapDataLib.mdItemLib.item, i => Assert.Equal(i.OutputStr, new MapDataItem(i.OutputStr).OutputStr));
+        string section = file.GetElementsByTagName("item")[0].OuterXml;
+        var lib = new MapDataItemLib(section);
+        lib.LoadFromStr(section);
+        Assert.Equal(Count("weaponIdRangeStr", "l"), lib.weaponIdRangeList.Count);
+        Assert.Equal(Count("arrowFade", "e"), lib.arrowFadeCoefList.Count);
+    }
+
+    [Fact]
+    public void DecimalsReadTheSameOnAMachineWhoseLocaleWritesACommaForThePoint()
+    {
+        CultureInfo old = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { MapDataLib.Load(file.OuterXml); }
+        finally { CultureInfo.CurrentCulture = old; }
+        Assert.Equal(0, MapDataLib.errorId);
+        Assert.Equal(1.5f, MapDataLib.abyss.abyssHeroList[0].atkDelta);
+        Assert.Equal(1.5f, MapDataLib.mdItemLib.item[6].basicPriceCoef);
+        Assert.Equal(1.5f, MapDataLib.mdItemLib.GetThrowPowerCoefById(38));
     }
 
     [Fact]

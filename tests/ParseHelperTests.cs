@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,22 @@ public class ParseHelperTests
     {
         var knots = MyStrFunc.GetSplitVector2IntListByRangeFormat("1#1~2,2#3,5,3#1", ',', '#', '~');
         Assert.Equal(new List<Vector2Int> { new Vector2Int(1, 1), new Vector2Int(1, 2), new Vector2Int(2, 3) }, knots);
+    }
+
+    [Fact]
+    public void NumbersAreDrawnFromATextUpToItsLastCharacter()
+    {
+        Assert.Equal(new List<int> { 3, 12 }, MyStrFunc.DragNumberFromStr("合成3个，需要12"));
+    }
+
+    [Fact]
+    public void ZeroHasNoRunOfSetBitsAndReturns()
+    {
+        var zero = Task.Run(() => MyMathf.isBitConsecutiveInt(0));
+        Assert.True(zero.Wait(5000));
+        Assert.Equal((0, 0), (zero.Result.start, zero.Result.end));
+        var twelve = MyMathf.isBitConsecutiveInt(12);
+        Assert.Equal((29, 30), (twelve.start, twelve.end));
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class MapDataMusic
                     isRestart.Add(false);
                     restartLinkId.Add(0);
                 }
-                fadeTime.Add(float.Parse(str[6]));
+                fadeTime.Add(float.Parse(str[6], System.Globalization.CultureInfo.InvariantCulture));
 
             }
 
@@ -107,7 +107,7 @@ public class MapDataMusic
         }
         catch
         {
-            errorId = 1;
+            if (errorId == 0) errorId = 1;
         }
     }
 

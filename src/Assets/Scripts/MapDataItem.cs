@@ -256,7 +256,7 @@ public class MapDataItem
         ColorUtility.TryParseHtmlString(barColorStr, out barColor);
         ColorUtility.TryParseHtmlString(numColorStr, out numColor);
 
-        basicPriceCoef = float.Parse(sl[7]);                        //物品基础价格系数
+        basicPriceCoef = float.Parse(sl[7], System.Globalization.CultureInfo.InvariantCulture);                        //物品基础价格系数
         picIdList = MyStrFunc.GetSplitIntByChar(sl[8], '#');
         if (picIdList.Count == 1)
         {
@@ -274,7 +274,7 @@ public class MapDataItem
         get
         {
             string s = "";
-            s = s + id + "," + name + "," + desc + "," + attriTypeStr + ",\"" + attriFuncCoefStr + "\"," + barColorStr + "," + numColorStr + "," + basicPriceCoef + "," + picListStr+","+containCrystalId +","+isLive;
+            s = s + id + "," + name + "," + desc + "," + attriTypeStr + ",\"" + attriFuncCoefStr + "\"," + barColorStr + "," + numColorStr + "," + basicPriceCoef + "," + picListStr+","+isLive;
             return s;
         }
     }

@@ -48,9 +48,12 @@ public class MapDataItemLib
         equipPositionStrList.Clear();
         equipIdRangeStr.Clear();
         equipIdRangeList.Clear();
+        weaponIdRangeStr.Clear();
+        weaponIdRangeList.Clear();
         basicThrowATKFuncCoefList.Clear();
         canPickList.Clear();
         throwPowerCoefList.Clear();
+        arrowFadeCoefList.Clear();
     }
     public MapDataItemLib()
     {
@@ -133,7 +136,7 @@ public class MapDataItemLib
             for (int i = 1; i < c1 + 1; i++)
             {
                 xd3.LoadXml(xd2.GetElementsByTagName("e")[i - 1].OuterXml);
-                throwPowerCoefList.Add(new MapDataThrowCoef(float.Parse(xd3.GetElementsByTagName("coef")[0].InnerText), xd3.GetElementsByTagName("idList")[0].InnerText));
+                throwPowerCoefList.Add(new MapDataThrowCoef(float.Parse(xd3.GetElementsByTagName("coef")[0].InnerText, System.Globalization.CultureInfo.InvariantCulture), xd3.GetElementsByTagName("idList")[0].InnerText));
             }
             xd2.LoadXml(xd.GetElementsByTagName("arrowFade")[0].OuterXml);
             int c2;
@@ -322,7 +325,6 @@ public class MapDataItemLib
                         lv = 0;
                         progress = 0;
                         getEnergy1 += GetEnergyByDissolveGetPlus(forgeAtk);
-                        progress -= forgeAtk;
                         forgeAtk = 0;
                         break;
                     }

@@ -36,7 +36,7 @@ public class MapDataLib
         //基础装备属性的系数集，负责计算装备强化后的属性值
         mdAttriLib = new MapDataAttriLib(xd.GetElementsByTagName("attriLib")[0].OuterXml);
         if (mdAttriLib.errorId > 0) { Debug.Log("error at mdAttriLib"); 
-            errorId = mdAttriLib.errorId;
+            errorId += mdAttriLib.errorId;
         }
         //包的属性
         mdBag = new MapDataBag(xd.GetElementsByTagName("bag")[0].OuterXml);

@@ -50,14 +50,14 @@ public class MyMathf
     public static startEndCord isBitConsecutiveInt(int n)
     {
         int consecutiveEnd = 0, consecutiveStart = 0;
-        while(n % 2 == 0)
+        while(n != 0 && n % 2 == 0)
         {
             consecutiveEnd ++;
             n >>= 1;
         }
 
         consecutiveStart = isPowerTwoIntUnder33554432(n + 1);
-        if(consecutiveStart < 0)
+        if(consecutiveStart <= 0)
         {
             return new startEndCord(0, 0);
         }

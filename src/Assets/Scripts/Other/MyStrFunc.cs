@@ -565,6 +565,10 @@ public class MyStrFunc
                 tempStr = "";
             }
         }
+        if(tempStr != "")
+        {
+            result.Add(int.Parse(tempStr));
+        }
         return result;
     }
 
