@@ -166,6 +166,18 @@ public class AbyssFightJobTests
     }
 
     [Fact]
+    public void AMonsterGivenBetterGearWearsItAndKeepsWhatItWoreInItsPack()
+    {
+        // Two helmets (lv3, then lv5) for the goblin of stage 1, the hero dressing himself never; stealing logs its pack.
+        var host = Host(SavedRun(1, 3, 1, 130, 1, "25#3#0#1#0,25#5#0#2#0"))
+            .Run(ModeList + "click COPanelList.AddHeroSettingEquipAlert -4\n" + Yes + "frames 300\n" + DragOut(1, 405, 800) + Yes + DragOut(2, 405, 800) + Yes + "click COPanelList.AbyssStealEnemy\nframes 5\n");
+        string pack = host.Errors.Split('\n').Last(l => l.StartsWith("40#"));
+        Assert.EndsWith("|25#3#0#0#0", pack);
+        Assert.DoesNotContain("25#5#", pack);
+        Assert.DoesNotContain("Exception", host.Errors);
+    }
+
+    [Fact]
     public void TheHeroPanelTakesOffEquipmentAndItsAlertsDriveTheHerosEatingAndDressing()
     {
         var host = Host().Run(Start + "key Escape\nframes 40\ntexts\nclick COPanelList.AbyssUnequipEquipment 3\nframes 5\ntexts\n"
@@ -241,5 +253,22 @@ public class AbyssFightJobTests
         Assert.False(prefs.ContainsKey("ProgressSlotStr3_-1"));
         Assert.Equal("", prefs["AbyssRecordListStr2"].GetString());
         Assert.DoesNotContain("Exception", host.Errors);
+    }
+}
+
+// The abyss hero's rules read in process over the shipped data.
+[Collection("game statics")]
+public class AbyssHeroRulesTests
+{
+    [Fact]
+    public void ReadingTheThrowTypeKeepsTheCarriedItems()
+    {
+        MapDataLib.errorId = 0;
+        MapDataLib.Load(File.ReadAllText(System.AppContext.BaseDirectory + "/StreamingAssets/chinese_mapdata.xml"));
+        var hunter = new DataAbyssHero { id = 2 };
+        hunter.hasList.Add(new DataItem(24, 1, 0, 1));   // an arrow bag, neither thrown nor eaten
+        hunter.hasList.Add(new DataItem(40, 1, 0, 2));   // a stone
+        Assert.Equal(ThrowTargetType.enemy, hunter.NowCanThrowType);
+        Assert.Equal(2, hunter.hasList.Count);
     }
 }

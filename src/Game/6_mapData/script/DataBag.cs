@@ -18,8 +18,10 @@ public class DataBag {
             while (bagExp >= MapDataLib.mdBag.expNeed[bagLevel - 1]) {
                 bagExp -= MapDataLib.mdBag.expNeed[bagLevel - 1];
                 bagLevel++;
-                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["bagLv"] + "+1", 39, new Color(0.7f, 0.2f, 0.2f), GameStatus.bagLvUpReportPosition, ""));
-                GameSlot.AddSystemOrderFunction(SystemFunctionType.updateBagValues);
+                if (bagLevel <= 30) {
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["bagLv"] + "+1", 39, new Color(0.7f, 0.2f, 0.2f), GameStatus.bagLvUpReportPosition, ""));
+                    GameSlot.AddSystemOrderFunction(SystemFunctionType.updateBagValues);
+                }
                 if (bagLevel > 30) {
                     bagLevel = 30;
                 }
@@ -1162,8 +1164,10 @@ public class DataBag {
                     int atkLv = monster.equip[pId - 1].lv;
                     if (tempItem.lv >= atkLv) {//有装备则交换
                         string monsterOriginWear = monster.equip[pId - 1].Name;
-                        if (monster.hasList.Count < 4) {
-                            monster.hasList.Add(new DataItem(tempItem.id, tempItem.lv, tempItem.exp, 0));
+                        if (monster.hasList.Count < 4 || !monster.ExistEquip(pId)) {//原装备收进随身物品，空位则直接穿上
+                            if (monster.ExistEquip(pId)) {
+                                monster.hasList.Add(new DataItem(monster.equip[pId - 1].id, monster.equip[pId - 1].lv, monster.equip[pId - 1].exp, 0));
+                            }
                             COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_monster_pick_up_title"].ToString(), SentenceBank.pack.sentences["abyss_monster_pick_up_equip"].ToString().Replace("n", monster.Name).Replace("e", tempItem.Name)));
                         } else {
                             GameSlot.AddSystemOrderFunction(SystemFunctionType.abyssMonsterDropAfterTake, new int[] { monster.equip[pId - 1].id, monster.equip[pId - 1].lv, monster.equip[pId - 1].exp });
@@ -1217,7 +1221,7 @@ public class DataBag {
                 break;
             }
         }
-        AddItemByOrder(item.Count + 1, new DataItem(id, lv, 0, position));
+        AddItemByOrder(GetInsertOrderId(position), new DataItem(id, lv, 0, position));
         return position;
     }
 

@@ -715,19 +715,20 @@ public class DataAbyssHero
             {
                 return ThrowTargetType.none;
             }
-            while (hasList.Count > 0)
+            int i = 1;
+            while (i <= hasList.Count)
             {
-                if (hasList[0].IsThrowItem)
+                if (hasList[i - 1].IsThrowItem)
                 {
                     return ThrowTargetType.enemy;
                 }
-                else if (hasList[0].IsFoodOrPotion)
+                else if (hasList[i - 1].IsFoodOrPotion)
                 {
                     return ThrowTargetType.self;
                 }
                 else
                 {
-                    hasList.RemoveAt(0);
+                    i++;
                 }
             }
 
