@@ -266,7 +266,7 @@ public partial class COPanelList : MonoBehaviour
         bool ifSwap = false;
         if (curOutputId != leftId)
         {
-            if (costId > 9 && leftId < 9)
+            if (costId > 9 && leftId <= 9)
             {
                 ifSwap = false;
             }
@@ -565,12 +565,12 @@ public partial class COPanelList : MonoBehaviour
         {
             for (float t = 0; t <= 0.5; t += Time.deltaTime)
             {
-                btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgePanelPic.transform.localPosition, new Vector3(20, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
+                btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnForgePanelPic.transform.localPosition, new Vector3(20, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
 
 
                 btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(-100, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
 
-                btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolvePanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
+                btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnDissolvePanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
                 btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolveToEndPanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
                 yield return 0;
 
@@ -692,10 +692,10 @@ public partial class COPanelList : MonoBehaviour
         {
             for (float t = 0; t <= 0.5; t += Time.deltaTime)
             {
-                btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgePanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
+                btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnForgePanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
                 btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgeToEndPanelPic.transform.localPosition, new Vector3(0, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
 
-                btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolvePanelPic.transform.localPosition, new Vector3(-20, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
+                btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnDissolvePanelPic.transform.localPosition, new Vector3(-20, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
                 btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolveToEndPanelPic.transform.localPosition, new Vector3(100, 0, 0), info_panel_trans_speed1 * Time.deltaTime);
 
 

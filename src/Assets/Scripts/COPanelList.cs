@@ -301,6 +301,7 @@ public partial class COPanelList : MonoBehaviour
         if (currentOrderId < 1 || currentOrderId > GameSlot.dataBag.item.Count)
         {
             Debug.Log("item can't find");
+            currentPositionId = autoPositionId > 0 ? autoPositionId : GameSlot.dataBag.currentChoosedPositionId;
 
             try
             {
@@ -478,8 +479,8 @@ public partial class COPanelList : MonoBehaviour
             infoPanel.transform.localScale = Vector3.Lerp(infoPanel.transform.localScale, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
             btnForgePanel.transform.localPosition = Vector3.Lerp(btnForgePanel.transform.localPosition, forgeTarget, info_panel_trans_speed1 * Time.deltaTime);
             btnDissolvePanel.transform.localPosition = Vector3.Lerp(btnDissolvePanel.transform.localPosition, dissolveTarget, info_panel_trans_speed1 * Time.deltaTime);
-            btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
-            btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolvePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
+            btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnForgePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
+            btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnDissolvePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
             btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgeToEndPanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
             btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
 
@@ -504,9 +505,9 @@ public partial class COPanelList : MonoBehaviour
     {
         for (float t = 0; t <= 0.5f; t += Time.deltaTime)
         {
-            btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
+            btnForgePanelPic.transform.localPosition = Vector3.Lerp(btnForgePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
             btnAutoForgeToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoForgeToEndPanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
-            btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolvePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
+            btnDissolvePanelPic.transform.localPosition = Vector3.Lerp(btnDissolvePanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
             btnAutoDissolveToEndPanelPic.transform.localPosition = Vector3.Lerp(btnAutoDissolveToEndPanelPic.transform.localPosition, Vector3.zero, info_panel_trans_speed1 * Time.deltaTime);
 
             yield return 0;

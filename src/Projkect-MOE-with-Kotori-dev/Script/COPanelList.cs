@@ -508,6 +508,11 @@ public partial class COPanelList:MonoBehaviour
     /// </summary>
     private void PayToRefreshShopItems()
     {
+        if (GameSlot.dataBag.money < GameSlot.dataBag.ShopRefreshPrice)
+        {
+            COMsgbox.newMsgBoxList.Add(new MsgBox("……", SentenceBank.pack.sentences["abyss_not_enough_money"].ToString()));
+            return;
+        }
         GameSlot.dataBag.money -= GameSlot.dataBag.ShopRefreshPrice;
         GameSlot.dataBag.shopRefreshTimes++;
         RefreshShopItems();
@@ -703,6 +708,7 @@ public partial class COPanelList:MonoBehaviour
     private void ClearShopItemInfo()  //商店介绍区文本更新
     {
         shopItemNameStrText.text = "";
+        shopItemPriceStrText.text = "";
         shopItemDescStrText.text = "";
         shopItemConfirmStrText.text = "";
     }

@@ -413,7 +413,7 @@ public partial class COPanelList : MonoBehaviour
 					pId = GameSlot.dataBag.GetLeastLevelId();
 					if (pId == 0)
 					{
-						this.autoForgeTitle[2].transform.localPosition = new Vector3(999f, 0f, 0f);
+						this.autoForgeTitle[i - 1].transform.localPosition = new Vector3(999f, 0f, 0f);
 						continue;
 					}
 				}

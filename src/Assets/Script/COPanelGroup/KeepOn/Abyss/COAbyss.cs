@@ -191,7 +191,7 @@ public class COAbyss : MonoBehaviour
     {
         if (Input.GetKeyUp(KeyCode.S))
         {
-            for (int i = 1; i <= GameSlot.AbyssHeroCount; i++)
+            for (int i = 1; i <= heroList.Count; i++)
             {
                 Debug.Log(heroList[i-1].transform.localPosition);
                 Debug.Log(heroList[i-1].transform.parent.name);
@@ -387,7 +387,7 @@ public class COAbyss : MonoBehaviour
 
                 string desc = SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_desc"].ToString().Replace("$n", nextLv.ToString()).Replace("$m1", needCoin.ToString()).Replace("$m2", COOtherFunction.GetPositiveCoin.ToString());
 
-                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_title"].ToString(), SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_yes"].ToString(), SystemFunctionType.positive_open_panel, SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_no"].ToString(), SystemFunctionType.none));
+                COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_title"].ToString(), SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_yes"].ToString(), SystemFunctionType.positive_open_panel, SentenceBank.pack.sentences["abyss_hero_max_lv_upgrade_wrong_no"].ToString(), SystemFunctionType.none) { text = desc });
             }
             else
             {
