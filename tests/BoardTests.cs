@@ -42,4 +42,14 @@ public class BoardTests
         Assert.NotEqual("", Shown(before, "itemName"));
         Assert.NotEqual(Shown(before, "itemName") + Shown(before, "itemProgressValue"), Shown(after, "itemName") + Shown(after, "itemProgressValue"));
     }
+
+    [Fact]
+    public void AnItemRemovedWhileItsChangeShowsStaysGone()
+    {
+        // F2's copier (cell 6) copies the red crystal (cell 16) and turns red; at once it is dragged onto the green crystal
+        var host = new GameHost().Run(NewStory + Tap(450, 300) + "key F2\nframes 5\n"
+            + "mouse 210 540\ndown\nframes 3\nmouse 450 300\nframes 3\nup\nframes 2\n" + Drag(210, 540, 90, 630) + "texts\n");
+        Assert.Contains("sentence: 好黄晶，我收下了。", host.Output);
+        Assert.DoesNotContain("Sprite.Create", host.Errors);   // the change's second half would show item 0 in the empty cell
+    }
 }

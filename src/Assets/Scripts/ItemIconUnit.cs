@@ -140,6 +140,8 @@ public class ItemIconUnit : MonoBehaviour {
 
         if (tempItemId == 0) {
             itemId = 0;
+            StopCoroutine("changeItem");
+            StopCoroutine("addItem");
             StopCoroutine("removeItem");
             StartCoroutine("removeItem", timeScale);
 

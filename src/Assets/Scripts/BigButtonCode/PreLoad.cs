@@ -9,6 +9,7 @@ public class PreLoad : MonoBehaviour
     GameObject loadPctStr;
     Text loadPctStrText;
     bool hasStart=false;
+    bool resolutionSet=false;
     float fakeProgress = 0;
 
     AsyncOperation ao;
@@ -31,10 +32,12 @@ public class PreLoad : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (!hasStart && Screen.width == 540 && Screen.height==960)
+        //分辨率在设置的那一帧结束时才切换，设备可能调整尺寸，等一帧即可
+        if (!hasStart && resolutionSet)
         {
             LoadGame();
         }
+        resolutionSet = true;
     }
 
     void LoadScreen()
@@ -55,10 +58,7 @@ public class PreLoad : MonoBehaviour
         }
 
         
-        while(Screen.width!=540)
-        {
-            yield return null;
-        }
+        yield return null;
 
         LoadGame();
     }
