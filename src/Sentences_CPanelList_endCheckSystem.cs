@@ -275,11 +275,11 @@ public partial class COPanelList : MonoBehaviour {
 				GameSlot.isSystemOrderFunctionOn = false;
 			} else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.showPlayingUIItemAndMission) {
 				StopCoroutine("ShowPlayingUIItemAndMissionCR");
-				StartCoroutine(ShowPlayingUIItemAndMissionCR());
+				StartCoroutine("ShowPlayingUIItemAndMissionCR");
 				GameSlot.isSystemOrderFunctionOn = false;
 			} else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.hidePlayingUIItemAndMission) {
 				StopCoroutine("HidePlayingUIItemAndMissionCR");
-				StartCoroutine(HidePlayingUIItemAndMissionCR());
+				StartCoroutine("HidePlayingUIItemAndMissionCR");
 				GameSlot.isSystemOrderFunctionOn = false;
 			} else if (GameSlot.systemOrderFunctionList[0].funType == SystemFunctionType.clearAllBubble) {
 				ClearAllBubble();

@@ -302,8 +302,8 @@ public class COOtherFunction : MonoBehaviour {
 	{
 		if (HasGotPositiveCoinToday (4) == false && COMsgbox.IsMsgBoxOn == false) {
 			
-			//浏览超出1分钟
-			if (TodayForumTime > 60) {
+			//浏览满1分钟
+			if (TodayForumTime >= 60) {
 				GameSlot.AddSystemOrderFunction (SystemFunctionType.positive_add_coin_forum);
 			}
 			else {
@@ -325,8 +325,8 @@ public class COOtherFunction : MonoBehaviour {
 	public void OpenDailyQQGroup()
 	{
 		if (HasGotPositiveCoinToday (5) == false && COMsgbox.IsMsgBoxOn == false) {
-			//浏览超出1分钟
-			if (TodayQQGroupTime > 60) {
+			//浏览满1分钟
+			if (TodayQQGroupTime >= 60) {
 				GameSlot.AddSystemOrderFunction (SystemFunctionType.positive_add_coin_QQGroup);
 			}
 			else {

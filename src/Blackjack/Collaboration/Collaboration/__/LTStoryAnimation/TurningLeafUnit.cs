@@ -124,6 +124,6 @@ public class TurningLeafUnit : MonoBehaviour {
             return;
         }
 
-        rotation = Mathf.Acos(transform.localPosition.x / transform.localPosition.magnitude) / 3.1415926f * 180f;
+        rotation = Mathf.Acos(transform.localPosition.x / transform.localPosition.magnitude) * (transform.localPosition.y < 0 ? -1 : 1);
     }
 }
