@@ -74,17 +74,17 @@ public class StoryCompleteState
 
     private void Load(string dataStr)
     {
-        string[] array = dataStr.Split(new char[1]
+        string[] parts = dataStr.Split(new char[1]
         {
         '|'
         });
-        reach = MyStrFunc.Get2DSplitIntListBy2Char(array[0], ',', '#');
-        complete = MyStrFunc.Get2DSplitIntListBy2Char(array[1], ',', '#');
+        reach = MyStrFunc.Get2DSplitIntListBy2Char(parts[0], ',', '#');
+        complete = MyStrFunc.Get2DSplitIntListBy2Char(parts[1], ',', '#');
     }
 
     private void CheckStateLength()
     {
-        int num = 0;
+        int addedCount = 0;
         for (int i = 1; i <= MapStory.partStartId.Count; i++)
         {
             if (i > reach.Count)
@@ -100,18 +100,18 @@ public class StoryCompleteState
                 if (j > reach[i - 1].Count)
                 {
                     reach[i - 1].Add(0);
-                    num++;
+                    addedCount++;
                 }
                 if (j > complete[i - 1].Count)
                 {
                     complete[i - 1].Add(0);
-                    num++;
+                    addedCount++;
                 }
             }
         }
-        if (num > 0)
+        if (addedCount > 0)
         {
-            TextBullet.printErrorInfoBullet("补充了新节点" + num + "个");
+            TextBullet.printErrorInfoBullet("补充了新节点" + addedCount + "个");
         }
     }
 
