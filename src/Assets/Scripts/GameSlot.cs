@@ -578,7 +578,7 @@ public class GameSlot
 
 
     public static bool HasCompleteSurvey = false;
-    private static Dictionary<string, object> BasicSurveyPropeties = new Dictionary<string, object>();
+    private static Dictionary<string, object> BasicSurveyProperties = new Dictionary<string, object>();
 
     public static string SettingStr
     {
@@ -674,98 +674,98 @@ public class GameSlot
         bool isErrMsg = false;
 
 
-        BasicSurveyPropeties.Clear();
+        BasicSurveyProperties.Clear();
 
         //年龄
-        BasicSurveyPropeties.Add("player_age", MapDataLib.survey.questions[0].ChooseUploadList[0]);
+        BasicSurveyProperties.Add("player_age", MapDataLib.survey.questions[0].ChooseUploadList[0]);
         //职业
-        BasicSurveyPropeties.Add("player_job", MapDataLib.survey.questions[1].ChooseUploadList[0]);
+        BasicSurveyProperties.Add("player_job", MapDataLib.survey.questions[1].ChooseUploadList[0]);
         //发行面额
-        BasicSurveyPropeties.Add("player_cost_per_month", MapDataLib.survey.questions[2].ChooseUploadList[0]);
+        BasicSurveyProperties.Add("player_cost_per_month", MapDataLib.survey.questions[2].ChooseUploadList[0]);
         // 平台
-        BasicSurveyPropeties.Add("favorite_game_platform", MapDataLib.survey.questions[3].ChooseUploadListStr);
+        BasicSurveyProperties.Add("favorite_game_platform", MapDataLib.survey.questions[3].ChooseUploadListStr);
         //喜欢的类型
-        BasicSurveyPropeties.Add("favorite_game_type", MapDataLib.survey.questions[4].ChooseUploadListStr);
+        BasicSurveyProperties.Add("favorite_game_type", MapDataLib.survey.questions[4].ChooseUploadListStr);
         //剧情程度
-        BasicSurveyPropeties.Add("favorite_story_type", MapDataLib.survey.questions[5].ChooseUploadListStr);
+        BasicSurveyProperties.Add("favorite_story_type", MapDataLib.survey.questions[5].ChooseUploadListStr);
         //美术风格
-        BasicSurveyPropeties.Add("favorite_art_part", MapDataLib.survey.questions[6].ChooseUploadListStr);
+        BasicSurveyProperties.Add("favorite_art_part", MapDataLib.survey.questions[6].ChooseUploadListStr);
         //游戏风格与目的
-        BasicSurveyPropeties.Add("art_purpose", MapDataLib.survey.questions[7].ChooseUploadListStr);
+        BasicSurveyProperties.Add("art_purpose", MapDataLib.survey.questions[7].ChooseUploadListStr);
         //付费意向
-        BasicSurveyPropeties.Add("favorite_pay_type", MapDataLib.survey.questions[8].ChooseUploadListStr);
+        BasicSurveyProperties.Add("favorite_pay_type", MapDataLib.survey.questions[8].ChooseUploadListStr);
         //获知渠道
-        BasicSurveyPropeties.Add("where_know_this_game", MapDataLib.survey.questions[9].ChooseUploadList[0]);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("where_know_this_game", MapDataLib.survey.questions[9].ChooseUploadList[0]);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_1", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_1", BasicSurveyProperties);
         }
         catch
         {
             isErrMsg = true;
         }
 
-        BasicSurveyPropeties.Remove("where_know_this_game");
+        BasicSurveyProperties.Remove("where_know_this_game");
         //喜欢的环节
-        BasicSurveyPropeties.Add("love_which_part_this_game",   MapDataLib.survey.questions[10].ChooseUploadListStr);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("love_which_part_this_game",   MapDataLib.survey.questions[10].ChooseUploadListStr);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_2", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_2", BasicSurveyProperties);
         }
         catch
         {
             isErrMsg = true;
         }
 
-        BasicSurveyPropeties.Remove("love_which_part_this_game");
+        BasicSurveyProperties.Remove("love_which_part_this_game");
 
         //难度评价
-        BasicSurveyPropeties.Add("how_hard_story_this_game", MapDataLib.survey.questions[11].ChooseUploadList[0]);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("how_hard_story_this_game", MapDataLib.survey.questions[11].ChooseUploadList[0]);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_3", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_3", BasicSurveyProperties);
         }
         catch
         {
             isErrMsg = true;
         }
-        BasicSurveyPropeties.Remove("how_hard_story_this_game");
+        BasicSurveyProperties.Remove("how_hard_story_this_game");
 
         //愿意购买
-        BasicSurveyPropeties.Add("want_to_pay_for_this_game", MapDataLib.survey.questions[12].ChooseUploadList[0]);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("want_to_pay_for_this_game", MapDataLib.survey.questions[12].ChooseUploadList[0]);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_4", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_4", BasicSurveyProperties);
         }
         catch
         {
             isErrMsg = true;
         }
-        BasicSurveyPropeties.Remove("want_to_pay_for_this_game");
+        BasicSurveyProperties.Remove("want_to_pay_for_this_game");
 
         //最期望追加
-        BasicSurveyPropeties.Add("most_want_in_this_game", MapDataLib.survey.questions[13].ChooseUploadListStr);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("most_want_in_this_game", MapDataLib.survey.questions[13].ChooseUploadListStr);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_5", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_5", BasicSurveyProperties);
         }
         catch
         {
             isErrMsg = true;
         }
-        BasicSurveyPropeties.Remove("most_want_in_this_game");
+        BasicSurveyProperties.Remove("most_want_in_this_game");
 
         //我们应该扩展的方面
-        BasicSurveyPropeties.Add("expands_for_this_game", MapDataLib.survey.questions[14].ChooseUploadListStr);
-        OutputBasicSurveyPropeties();
+        BasicSurveyProperties.Add("expands_for_this_game", MapDataLib.survey.questions[14].ChooseUploadListStr);
+        OutputBasicSurveyProperties();
         try
         {
-            TapDB.onEvent("survey_part_6", BasicSurveyPropeties);
+            TapDB.onEvent("survey_part_6", BasicSurveyProperties);
         }
         catch
         {
@@ -788,10 +788,10 @@ public class GameSlot
         }
     }
 
-    private static void OutputBasicSurveyPropeties()
+    private static void OutputBasicSurveyProperties()
     {
         string result = "";
-        foreach(KeyValuePair<string, object> pair in BasicSurveyPropeties)
+        foreach(KeyValuePair<string, object> pair in BasicSurveyProperties)
         {
             result += pair.Key + ";" + pair.Value;
         }
