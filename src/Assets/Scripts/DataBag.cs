@@ -1018,15 +1018,15 @@ public class DataBag {
                 return 0;
             } else {
                 int total = Mathf.Abs(hero.HPMaxWithEquipment - (hero.hp + PotionPrepareList[0].GetValueByAttribute(AttributeType.potion_food_recover)[0]));
-                int firstId = 1;
+                int bestId = 1;
                 for (int i = 2; i <= preparePotionList.Count; i++) {
                     int thisTotal = Mathf.Abs(hero.HPMaxWithEquipment - (hero.hp + PotionPrepareList[i - 1].GetValueByAttribute(AttributeType.potion_food_recover)[0]));
                     if (thisTotal < total) {
                         total = thisTotal;
-                        firstId = i;
+                        bestId = i;
                     }
                 }
-                int pid = preparePotionList[firstId - 1].pId;
+                int pid = preparePotionList[bestId - 1].pId;
                 return GetItemOrderId(pid);
             }
         }           
@@ -1161,8 +1161,8 @@ public class DataBag {
                 return;
             } else {
                 if (toEquip) {//有时敌人是装备队友，这时就会直接换装
-                    int atkLv = monster.equip[pId - 1].lv;
-                    if (tempItem.lv >= atkLv) {//有装备则交换
+                    int wornLv = monster.equip[pId - 1].lv;
+                    if (tempItem.lv >= wornLv) {//有装备则交换
                         string monsterOriginWear = monster.equip[pId - 1].Name;
                         if (monster.hasList.Count < 4 || !monster.ExistEquip(pId)) {//原装备收进随身物品，空位则直接穿上
                             if (monster.ExistEquip(pId)) {
@@ -1679,9 +1679,9 @@ public class DataBag {
 
     public int GetProgressLeft(int i) {
         int lv = item[i - 1].lv;
-        int exp = MapDataLib.mdItemLib.GetExpNeedByLv(lv);
+        int expNeed = MapDataLib.mdItemLib.GetExpNeedByLv(lv);
         int progress = item[i - 1].exp;
-        return exp - progress;
+        return expNeed - progress;
     }
     /// <summary>
     /// 背包中所有不正则物品的演化力量。
@@ -1980,8 +1980,8 @@ public class DataBag {
     /// <returns></returns>
     public static int RealDamage(int atk, int def) {
         if (atk > 0) {
-            int mostImpactive = Mathf.Max(1, Mathf.RoundToInt(atk * 0.2f));
-            return Mathf.Max(atk - def, mostImpactive);
+            int minDamage = Mathf.Max(1, Mathf.RoundToInt(atk * 0.2f));
+            return Mathf.Max(atk - def, minDamage);
         } else {
             return atk;
         }
