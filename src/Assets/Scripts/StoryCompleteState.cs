@@ -74,10 +74,7 @@ public class StoryCompleteState
 
     private void Load(string dataStr)
     {
-        string[] parts = dataStr.Split(new char[1]
-        {
-        '|'
-        });
+        string[] parts = dataStr.Split('|');
         reach = MyStrFunc.Get2DSplitIntListBy2Char(parts[0], ',', '#');
         complete = MyStrFunc.Get2DSplitIntListBy2Char(parts[1], ',', '#');
     }
