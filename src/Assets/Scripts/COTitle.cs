@@ -221,9 +221,9 @@ public class COTitle : MonoBehaviour
         }
         else if(GameSlot.titleT < 20)
         {
-            float x = Mathf.Sin((GameSlot.titleT - 4) / 16 * Mathf.PI) * 800;
-            float y = Mathf.Cos((GameSlot.titleT - 4) / 16 * Mathf.PI) * 400;
-            sun.transform.localPosition = new Vector3(y, -400 + x, 0);
+            float y = Mathf.Sin((GameSlot.titleT - 4) / 16 * Mathf.PI) * 800;
+            float x = Mathf.Cos((GameSlot.titleT - 4) / 16 * Mathf.PI) * 400;
+            sun.transform.localPosition = new Vector3(x, -400 + y, 0);
         }
         else
         {
@@ -232,9 +232,9 @@ public class COTitle : MonoBehaviour
 
         if (GameSlot.titleT < 8)
         {
-            float x = Mathf.Sin((GameSlot.titleT + 8) / 16 * Mathf.PI) * 800;
-            float y = Mathf.Cos((GameSlot.titleT + 8) / 16 * Mathf.PI) * 400;
-            moon.transform.localPosition = new Vector3(y, -400 + x, 0);
+            float y = Mathf.Sin((GameSlot.titleT + 8) / 16 * Mathf.PI) * 800;
+            float x = Mathf.Cos((GameSlot.titleT + 8) / 16 * Mathf.PI) * 400;
+            moon.transform.localPosition = new Vector3(x, -400 + y, 0);
         }
         else if (GameSlot.titleT < 16)
         {
@@ -242,9 +242,9 @@ public class COTitle : MonoBehaviour
         }
         else
         {
-            float x = Mathf.Sin((GameSlot.titleT - 16) / 16 * Mathf.PI) * 800;
-            float y = Mathf.Cos((GameSlot.titleT - 16) / 16 * Mathf.PI) * 400;
-            moon.transform.localPosition = new Vector3(y, -400 + x, 0);
+            float y = Mathf.Sin((GameSlot.titleT - 16) / 16 * Mathf.PI) * 800;
+            float x = Mathf.Cos((GameSlot.titleT - 16) / 16 * Mathf.PI) * 400;
+            moon.transform.localPosition = new Vector3(x, -400 + y, 0);
         }
         //天空背景
         if (GameSlot.titleT < 4)
