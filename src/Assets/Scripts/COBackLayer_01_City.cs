@@ -47,7 +47,7 @@ public class COBackLayer_01_City : MonoBehaviour
     {
         if (GameStatus.CurrentSceneState == SceneState.playing || GameStatus.CurrentSceneState == SceneState.playing_story || GameStatus.CurrentSceneState == SceneState.playing_chapter || GameStatus.CurrentSceneState == SceneState.playing_infopanel)
         {
-            if ((int)GameStatus.CurrentPlayMode == 0 &&(this.transform.localScale.x > 0.1f))
+            if (GameStatus.CurrentPlayMode == PlayMode.story &&(this.transform.localScale.x > 0.1f))
             {
                 CheckNewDayNightTime();
                 UpdateBrightness();
@@ -112,7 +112,7 @@ public class COBackLayer_01_City : MonoBehaviour
 
     void UpdateBrightness()
     {
-        if((int)GameStatus.CurrentPlayMode == 0)
+        if(GameStatus.CurrentPlayMode == PlayMode.story)
         {
             if (GameSlot.IsInWaterWeather || GameSlot.IsInSnowWeather)
             {
