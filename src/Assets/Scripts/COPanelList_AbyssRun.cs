@@ -155,7 +155,7 @@ public partial class COPanelList : MonoBehaviour
                 if (Input.acceleration.magnitude > 2f || hasTrySuckWaterWithOutShake)
                 {
                     hasTrySuckWaterWithOutShake = false;
-                    if (Mathf.RoundToInt(COWeather.rainPoolTargetLevel) >= 804)
+                    if (Mathf.RoundToInt(COWeather.rainPoolTargetLevel) >= COWeather.waterDeepLevel)
                     {
                         COWeather.shakeCD = 10;
                         if (GameSlot.dataBag.item.Count < 16)
