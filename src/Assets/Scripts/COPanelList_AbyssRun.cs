@@ -117,14 +117,14 @@ public partial class COPanelList : MonoBehaviour
         }
         if (GameSlot.dataBag.monsterWaitCD <= 0)
         {
-            int showCount2 = GameSlot.dataBag.monster.buff.Count;
-            for (int i = 1; i <= showCount2; i++)
+            int monsterShowCount = GameSlot.dataBag.monster.buff.Count;
+            for (int i = 1; i <= monsterShowCount; i++)
             {
                 monsterBuffs[i - 1].transform.localScale = Vector3.one;
                 Texture2D tmpTex = MapDataLib.mdItemLib.item[GameSlot.dataBag.monster.buff[i - 1].id - 1].pic;
                 monsterBuffsIconImage[i - 1].sprite = Sprite.Create(tmpTex, new Rect(0, 0, 112, 112), new Vector2(0.5f, 0.5f));
             }
-            for (int i = showCount2 + 1; i <= 3; i++)
+            for (int i = monsterShowCount + 1; i <= 3; i++)
             {
                 monsterBuffs[i - 1].transform.localScale = Vector3.zero;
             }
