@@ -665,8 +665,7 @@ public partial class COPanelList : MonoBehaviour
 
     void AbyssNextStage()
     {
-        int oldStageSceneId = 0;
-        oldStageSceneId = MapDataLib.abyss.stageList[Mathf.Min(MapDataLib.abyss.AbyssRealStageCount, Mathf.Max(1, GameSlot.dataBag.currentAbyssStageId)) - 1].scenePicId;
+        int oldStageSceneId = MapDataLib.abyss.stageList[Mathf.Min(MapDataLib.abyss.AbyssRealStageCount, Mathf.Max(1, GameSlot.dataBag.currentAbyssStageId)) - 1].scenePicId;
         if (GameSlot.dataBag.currentAbyssStageId < MapDataLib.abyss.AbyssRealStageCount)
         {
             if (GameSlot.dataBag.currentAbyssStageId == 0)
