@@ -23,7 +23,7 @@ public class COAbyss : MonoBehaviour
 
     private bool hasLoadUITexts = false;
 
-    private Vector3 startPostion = new Vector3(-9, 120, 0);
+    private Vector3 startPosition = new Vector3(-9, 120, 0);
 
     public static bool abyssHeroChanged = false;
 
@@ -233,14 +233,14 @@ public class COAbyss : MonoBehaviour
             int listEndDelta = 0;
             int heightAll = GameSlot.AbyssHeroCount * heightDelta + 120;
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(540, heightAll);
-            startPostion = new Vector3(-9, heightAll * 0.5f - 90 - 150 - listEndDelta, 0);
+            startPosition = new Vector3(-9, heightAll * 0.5f - 90 - 150 - listEndDelta, 0);
 
-            Debug.Log("startposition = " + startPostion);
+            Debug.Log("startposition = " + startPosition);
             if (LoadManager.isFisherVersion)
             {
                 heroList.Add((GameObject)Instantiate(HeroBarPrefab, back.transform));
                 heroList[0].transform.parent = back.transform;
-                heroList[0].transform.localPosition = startPostion;
+                heroList[0].transform.localPosition = startPosition;
                 heroList[0].GetComponent<HeroBar>().id = 22;
 
                 MapDataLib.abyss.abyssHeroList[21].unlockCaseType = AbyssUnlockType.none;
@@ -251,7 +251,7 @@ public class COAbyss : MonoBehaviour
                 {
                     heroList.Add((GameObject)Instantiate(HeroBarPrefab, back.transform));
                     heroList[i - 1].transform.parent = back.transform;
-                    heroList[i - 1].transform.localPosition = startPostion - new Vector3(0, heightDelta, 0) * (i - 1);
+                    heroList[i - 1].transform.localPosition = startPosition - new Vector3(0, heightDelta, 0) * (i - 1);
                     heroList[i - 1].GetComponent<HeroBar>().id = i;
                 }
             }
