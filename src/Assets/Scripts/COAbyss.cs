@@ -238,7 +238,7 @@ public class COAbyss : MonoBehaviour
             Debug.Log("startposition = " + startPosition);
             if (LoadManager.isFisherVersion)
             {
-                heroList.Add((GameObject)Instantiate(HeroBarPrefab, back.transform));
+                heroList.Add(Instantiate(HeroBarPrefab, back.transform));
                 heroList[0].transform.parent = back.transform;
                 heroList[0].transform.localPosition = startPosition;
                 heroList[0].GetComponent<HeroBar>().id = 22;
@@ -249,7 +249,7 @@ public class COAbyss : MonoBehaviour
             {
                 for (int i = 1; i <= GameSlot.AbyssHeroCount; i++)
                 {
-                    heroList.Add((GameObject)Instantiate(HeroBarPrefab, back.transform));
+                    heroList.Add(Instantiate(HeroBarPrefab, back.transform));
                     heroList[i - 1].transform.parent = back.transform;
                     heroList[i - 1].transform.localPosition = startPosition - new Vector3(0, heightDelta, 0) * (i - 1);
                     heroList[i - 1].GetComponent<HeroBar>().id = i;
