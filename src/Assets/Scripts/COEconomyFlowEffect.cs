@@ -20,7 +20,7 @@ public class COEconomyFlowEffect : MonoBehaviour
     {
         if(GameStatus.economyFlowEffectList.Count > 0)
         {
-            GameObject eFlowObj = (GameObject)Instantiate(eFlowPrefab, transform);
+            GameObject eFlowObj = Instantiate(eFlowPrefab, transform);
             eFlowObj.transform.localPosition = GameStatus.economyFlowEffectList[0].startPosition;
             eFlowObj.GetComponent<Image>().color = GameStatus.economyFlowEffectList[0].color;
             EconomyFlowUnit eFlowUnit = eFlowObj.GetComponent<EconomyFlowUnit>();
