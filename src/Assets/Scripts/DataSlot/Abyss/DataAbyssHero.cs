@@ -84,7 +84,7 @@ public class DataAbyssHero
         }
     }
 
-    public int AttakRange
+    public int AttackRange
     {
         get
         {
