@@ -958,14 +958,14 @@ public class DataAbyssHero
         }
     }
 
-    public DataAbyssHero(string DataStr)
+    public DataAbyssHero(string dataStr)
     {
         Init();
-        if (DataStr == "")
+        if (dataStr == "")
         {
             return;
         }
-        List<string> substrList = MyStrFunc.GetSplitStrByCSVFormat(DataStr);
+        List<string> substrList = MyStrFunc.GetSplitStrByCSVFormat(dataStr);
         id = int.Parse(substrList[0]);
         lv = int.Parse(substrList[1]);
         hp = int.Parse(substrList[2]);
