@@ -1300,11 +1300,11 @@ public class DataAbyssHero
     {
         if (debuff[0].lv > 0)
         {
-            int orderOfPoison = FirstHasHotCurePotionId;
-            if (orderOfPoison > 0)
+            int orderOfPotion = FirstHasHotCurePotionId;
+            if (orderOfPotion > 0)
             {
-                RecoverFromFood(hasList[orderOfPoison - 1], ThrowItemFromType.self);
-                hasList.RemoveAt(orderOfPoison - 1);
+                RecoverFromFood(hasList[orderOfPotion - 1], ThrowItemFromType.self);
+                hasList.RemoveAt(orderOfPotion - 1);
             }
         }
     }
@@ -1313,11 +1313,11 @@ public class DataAbyssHero
     {
         if (debuff[1].lv > 0)
         {
-            int orderOfPoison = FirstHasColdCurePotionId;
-            if (orderOfPoison > 0)
+            int orderOfPotion = FirstHasColdCurePotionId;
+            if (orderOfPotion > 0)
             {
-                RecoverFromFood(hasList[orderOfPoison - 1], ThrowItemFromType.self);
-                hasList.RemoveAt(orderOfPoison - 1);
+                RecoverFromFood(hasList[orderOfPotion - 1], ThrowItemFromType.self);
+                hasList.RemoveAt(orderOfPotion - 1);
             }
         }
     }
