@@ -1818,23 +1818,23 @@ public class DataAbyssHero
     public List<DataItem> GetDropList(DropItemType dType, int heroAddRate = 0)
     {
         List<DataItem> list = new List<DataItem>();
-        List<int> arr = new List<int>();
+        List<int> rateList = new List<int>();
         int addedRate = 0;
         if (dType == DropItemType.steal)
         {
-            arr = GameSlot.dataBag.CurrentAbyssStage.stealRate;
+            rateList = GameSlot.dataBag.CurrentAbyssStage.stealRate;
             beStolenCDTime = stoleCD;
             addedRate = heroAddRate + GameSlot.dataBag.TotalAddStealRate;
         }
         else
         {
-            arr = GameSlot.dataBag.CurrentAbyssStage.dropRate;
+            rateList = GameSlot.dataBag.CurrentAbyssStage.dropRate;
             addedRate = heroAddRate + GameSlot.dataBag.TotalAddDropRate;
         }
         Debug.Log("addrate = " + addedRate);
         for (int i = 1; i <= equip.Length; i++)
         {
-            if (ExistEquip(i) && UnityEngine.Random.Range(1, 101) <= arr[i - 1] + addedRate)
+            if (ExistEquip(i) && UnityEngine.Random.Range(1, 101) <= rateList[i - 1] + addedRate)
             {
                 list.Add(new DataItem(equip[i - 1]));
                 DeleteEquip(i);
@@ -1849,7 +1849,7 @@ public class DataAbyssHero
             int ranNum = UnityEngine.Random.Range(1, 101);
             try
             {
-                if (ranNum <= arr[5] + addedRate)
+                if (ranNum <= rateList[5] + addedRate)
                 {
                     list.Add(new DataItem(hasList[i - 1]));
                     hasList.RemoveAt(i - 1);
