@@ -589,7 +589,6 @@ public class DataAbyssHero
 
     public int PoisonAverageDefenceLv(AttributeType attributeType)
     {
-        int v = 0;
         if (attributeType == AttributeType.hot_poison_lv || attributeType == AttributeType.add_hot_exp_per_attack)
         {
             return HotPoisonAverageDefenceLv;
@@ -599,7 +598,7 @@ public class DataAbyssHero
             return ColdPoisonAverageDefenceLv;
         }
 
-        return v;
+        return 0;
     }
 
 
