@@ -73,8 +73,7 @@ public class MapDataAbyss
                 }
 
                 tempXml.LoadXml(xml.GetElementsByTagName("abyssHero")[0].OuterXml);
-                int abyssHeroListCount = 0;
-                abyssHeroListCount = tempXml.GetElementsByTagName("e").Count;
+                int abyssHeroListCount = tempXml.GetElementsByTagName("e").Count;
                 for (int i = 1; i <= abyssHeroListCount; ++i)
                 {
 
@@ -98,8 +97,7 @@ public class MapDataAbyss
             {
                 tempXml.LoadXml(xml.GetElementsByTagName("stage")[0].OuterXml);
 
-                int stageListCount = 0;
-                stageListCount = tempXml.GetElementsByTagName("e").Count;
+                int stageListCount = tempXml.GetElementsByTagName("e").Count;
                 for (int i = 1; i <= stageListCount; ++i)
                 {
                     stageList.Add(new MapDataAbyssStage(tempXml.GetElementsByTagName("e")[i - 1].InnerText));
