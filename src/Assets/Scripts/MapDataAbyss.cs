@@ -604,7 +604,7 @@ public class MapDataAbyssStage
     {
         get
         {
-            string outputStr = name + "," + MonsterStr + "," + LvStr + "," + WaitSecondsList + ",";
+            string outputStr = name + "," + MonsterStr + "," + LvStr + "," + WaitSecondsStr + ",";
             for (int j = 1; j <= stealRate.Count - 1; ++j)
             {
                 outputStr += stealRate[j-1] + "#";
@@ -650,7 +650,7 @@ public class MapDataAbyssStage
         }
     }
 
-    string WaitSecondsList
+    string WaitSecondsStr
     {
         get
         {
