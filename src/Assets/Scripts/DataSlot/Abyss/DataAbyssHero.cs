@@ -84,7 +84,7 @@ public class DataAbyssHero
         }
     }
 
-    public int AttakRange
+    public int AttackRange
     {
         get
         {
@@ -589,7 +589,6 @@ public class DataAbyssHero
 
     public int PoisonAverageDefenceLv(AttributeType attributeType)
     {
-        int v = 0;
         if (attributeType == AttributeType.hot_poison_lv || attributeType == AttributeType.add_hot_exp_per_attack)
         {
             return HotPoisonAverageDefenceLv;
@@ -599,7 +598,7 @@ public class DataAbyssHero
             return ColdPoisonAverageDefenceLv;
         }
 
-        return v;
+        return 0;
     }
 
 
@@ -958,14 +957,14 @@ public class DataAbyssHero
         }
     }
 
-    public DataAbyssHero(string DataStr)
+    public DataAbyssHero(string dataStr)
     {
         Init();
-        if (DataStr == "")
+        if (dataStr == "")
         {
             return;
         }
-        List<string> substrList = MyStrFunc.GetSplitStrByCSVFormat(DataStr);
+        List<string> substrList = MyStrFunc.GetSplitStrByCSVFormat(dataStr);
         id = int.Parse(substrList[0]);
         lv = int.Parse(substrList[1]);
         hp = int.Parse(substrList[2]);
@@ -1300,11 +1299,11 @@ public class DataAbyssHero
     {
         if (debuff[0].lv > 0)
         {
-            int orderOfPoison = FirstHasHotCurePotionId;
-            if (orderOfPoison > 0)
+            int orderOfPotion = FirstHasHotCurePotionId;
+            if (orderOfPotion > 0)
             {
-                RecoverFromFood(hasList[orderOfPoison - 1], ThrowItemFromType.self);
-                hasList.RemoveAt(orderOfPoison - 1);
+                RecoverFromFood(hasList[orderOfPotion - 1], ThrowItemFromType.self);
+                hasList.RemoveAt(orderOfPotion - 1);
             }
         }
     }
@@ -1313,11 +1312,11 @@ public class DataAbyssHero
     {
         if (debuff[1].lv > 0)
         {
-            int orderOfPoison = FirstHasColdCurePotionId;
-            if (orderOfPoison > 0)
+            int orderOfPotion = FirstHasColdCurePotionId;
+            if (orderOfPotion > 0)
             {
-                RecoverFromFood(hasList[orderOfPoison - 1], ThrowItemFromType.self);
-                hasList.RemoveAt(orderOfPoison - 1);
+                RecoverFromFood(hasList[orderOfPotion - 1], ThrowItemFromType.self);
+                hasList.RemoveAt(orderOfPotion - 1);
             }
         }
     }
@@ -1818,23 +1817,23 @@ public class DataAbyssHero
     public List<DataItem> GetDropList(DropItemType dType, int heroAddRate = 0)
     {
         List<DataItem> list = new List<DataItem>();
-        List<int> arr = new List<int>();
+        List<int> rateList = new List<int>();
         int addedRate = 0;
         if (dType == DropItemType.steal)
         {
-            arr = GameSlot.dataBag.CurrentAbyssStage.stealRate;
+            rateList = GameSlot.dataBag.CurrentAbyssStage.stealRate;
             beStolenCDTime = stoleCD;
             addedRate = heroAddRate + GameSlot.dataBag.TotalAddStealRate;
         }
         else
         {
-            arr = GameSlot.dataBag.CurrentAbyssStage.dropRate;
+            rateList = GameSlot.dataBag.CurrentAbyssStage.dropRate;
             addedRate = heroAddRate + GameSlot.dataBag.TotalAddDropRate;
         }
         Debug.Log("addrate = " + addedRate);
         for (int i = 1; i <= equip.Length; i++)
         {
-            if (ExistEquip(i) && UnityEngine.Random.Range(1, 101) <= arr[i - 1] + addedRate)
+            if (ExistEquip(i) && UnityEngine.Random.Range(1, 101) <= rateList[i - 1] + addedRate)
             {
                 list.Add(new DataItem(equip[i - 1]));
                 DeleteEquip(i);
@@ -1849,7 +1848,7 @@ public class DataAbyssHero
             int ranNum = UnityEngine.Random.Range(1, 101);
             try
             {
-                if (ranNum <= arr[5] + addedRate)
+                if (ranNum <= rateList[5] + addedRate)
                 {
                     list.Add(new DataItem(hasList[i - 1]));
                     hasList.RemoveAt(i - 1);
