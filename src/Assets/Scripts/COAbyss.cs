@@ -373,7 +373,7 @@ public class COAbyss : MonoBehaviour
 
         int currentMaxLv = GameSlot.CurrentVersionMaxHeroLv;
 
-        if (currentMaxLv >= heightDelta)
+        if (currentMaxLv >= 300)
         {
             COMsgbox.newMsgBoxList.Add(new MsgBox("404", SentenceBank.pack.sentences["abyss_hero_max_lv_has_max"].ToString(), SystemFunctionType.none, false));
         }
