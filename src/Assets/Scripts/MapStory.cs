@@ -60,18 +60,18 @@ public class MapStory
 			try
 			{
 				int lineLength = arrayLines[sentenceId - 1].Length;
-				string tempDete = "";
+				string line = "";
 				if (TextEndWithBlank || sentenceId != MaxSentenceId)
 				{
-					tempDete = arrayLines[sentenceId - 1].Substring(0, lineLength - 1);
+					line = arrayLines[sentenceId - 1].Substring(0, lineLength - 1);
 				}
 				else
 				{
-					tempDete = arrayLines[sentenceId - 1].Substring(0, lineLength);
+					line = arrayLines[sentenceId - 1].Substring(0, lineLength);
 				}
 
 				//添加句子类
-				sentences.Add(new MapStorySentence(tempDete));
+				sentences.Add(new MapStorySentence(line));
 
 				//防止解末尾空行、或者看到错误的story
 				if (sentences[sentenceId - 1].errorId > 0)
@@ -286,23 +286,23 @@ public class MapStory
 		{
 			if (sentences[i - 1].sentenceType == 2 && sentences[i - 1].diaBoxType == 2)
 			{
-				string[] tempArr = sentences[i - 1].sentence.Split('|');
+				string[] choices = sentences[i - 1].sentence.Split('|');
 				bool nextDefault = false;
 
-				for (int j = 1; j <= tempArr.Length; j++)
+				for (int j = 1; j <= choices.Length; j++)
 				{
 					//选项文本&timeLine#knot#smallPart
-					string[] tempArr1 = tempArr[j - 1].Split('&');
+					string[] choiceParts = choices[j - 1].Split('&');
 					//先保底错一个
-					if (tempArr1.Length < 2)
+					if (choiceParts.Length < 2)
 					{
 						nextDefault = true;
 						break;
 					}
 
-					string[] tempArr2 = tempArr1[1].Split('#');
+					string[] partIds = choiceParts[1].Split('#');
 
-					if (tempArr2.Length != 3)
+					if (partIds.Length != 3)
 					{
 						nextDefault = true;
 						break;
@@ -310,7 +310,7 @@ public class MapStory
 
 					try
 					{
-						if (!ExistPart(int.Parse(tempArr2[0]), int.Parse(tempArr2[1]), int.Parse(tempArr2[2])))
+						if (!ExistPart(int.Parse(partIds[0]), int.Parse(partIds[1]), int.Parse(partIds[2])))
 						{
 							nextDefault = true;
 							break;
