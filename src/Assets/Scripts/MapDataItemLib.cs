@@ -87,10 +87,10 @@ public class MapDataItemLib
 
             //配方表
             xd2.LoadXml(xd.GetElementsByTagName("combineTable")[0].OuterXml);
-            int count1;
-            count1 = 0;
-            count1 = xd2.GetElementsByTagName("e").Count;
-            for (int i = 1; i < count1 + 1; i++)
+            int combineRuleCount;
+            combineRuleCount = 0;
+            combineRuleCount = xd2.GetElementsByTagName("e").Count;
+            for (int i = 1; i < combineRuleCount + 1; i++)
             {
                 List<int> temp = MyStrFunc.GetSplitIntByChar(xd2.GetElementsByTagName("e")[i - 1].InnerText, '#');
                 combineTable.Add(new CombineRule(temp[0], temp[1], temp[2], (CombineHintType)(temp[3])));
@@ -98,26 +98,26 @@ public class MapDataItemLib
             Debug.Log("CombineTableStr = " + CombineTableStr);
             //人物面板参数
             xd2.LoadXml(xd.GetElementsByTagName("equipPositionStr")[0].OuterXml);
-            int count2;
-            count2 = 0;
-            count2 = xd2.GetElementsByTagName("s").Count;
-            for (int i = 1; i < count2 + 1; i++)
+            int equipPositionCount;
+            equipPositionCount = 0;
+            equipPositionCount = xd2.GetElementsByTagName("s").Count;
+            for (int i = 1; i < equipPositionCount + 1; i++)
             {
                 equipPositionStrList.Add(xd2.GetElementsByTagName("s")[i-1].InnerText);
             }
             xd2.LoadXml(xd.GetElementsByTagName("equipIdRangeStr")[0].OuterXml);
-            int count3;
-            count3 = xd2.GetElementsByTagName("l").Count;
-            for (int i = 1; i < count3 + 1; i++)
+            int equipRangeCount;
+            equipRangeCount = xd2.GetElementsByTagName("l").Count;
+            for (int i = 1; i < equipRangeCount + 1; i++)
             {
                 equipIdRangeStr.Add(xd2.GetElementsByTagName("l")[i-1].InnerText);
                 equipIdRangeList.Add(new List<int>());
                 equipIdRangeList[i-1]=MyStrFunc.GetSplitIntListByRangeFormat(equipIdRangeStr[i - 1], '#', '~');
             }
             xd2.LoadXml(xd.GetElementsByTagName("weaponIdRangeStr")[0].OuterXml);
-            int count4;
-            count4 = xd2.GetElementsByTagName("l").Count;
-            for (int i = 1; i < count4 + 1; i++)
+            int weaponRangeCount;
+            weaponRangeCount = xd2.GetElementsByTagName("l").Count;
+            for (int i = 1; i < weaponRangeCount + 1; i++)
             {
                 weaponIdRangeStr.Add(xd2.GetElementsByTagName("l")[i - 1].InnerText);
                 weaponIdRangeList.Add(new List<int>());
@@ -131,17 +131,17 @@ public class MapDataItemLib
             basicThrowATKFuncCoefList = MyStrFunc.GetSplitFloatByChar(basicThrowATKFuncCoefStr, '#');
             canPickListStr = xd2.GetElementsByTagName("canPickList")[0].InnerText;
             canPickList = MyStrFunc.GetSplitIntListByRangeFormat(canPickListStr, '#', '~');
-            int c1;
-            c1 = xd2.GetElementsByTagName("e").Count;
-            for (int i = 1; i < c1 + 1; i++)
+            int throwCoefCount;
+            throwCoefCount = xd2.GetElementsByTagName("e").Count;
+            for (int i = 1; i < throwCoefCount + 1; i++)
             {
                 xd3.LoadXml(xd2.GetElementsByTagName("e")[i - 1].OuterXml);
                 throwPowerCoefList.Add(new MapDataThrowCoef(float.Parse(xd3.GetElementsByTagName("coef")[0].InnerText, System.Globalization.CultureInfo.InvariantCulture), xd3.GetElementsByTagName("idList")[0].InnerText));
             }
             xd2.LoadXml(xd.GetElementsByTagName("arrowFade")[0].OuterXml);
-            int c2;
-            c2 = xd2.GetElementsByTagName("e").Count;
-            for (int i = 1; i <= c2; i++)
+            int arrowFadeCount;
+            arrowFadeCount = xd2.GetElementsByTagName("e").Count;
+            for (int i = 1; i <= arrowFadeCount; i++)
             {
                 string[] ss = xd2.GetElementsByTagName("e")[i - 1].InnerText.Split(',');
                 arrowFadeCoefList.Add(new MapDataArrowFadeCoef(int.Parse(ss[0]), ss[1]));
@@ -189,8 +189,8 @@ public class MapDataItemLib
     }
     public int GetThrowAtkValueByIdAndLv(int itemId, int lv)
     {
-        float tmp1 = GetThrowPowerCoefById(itemId);
-        return Mathf.RoundToInt(MyMathf.GetFuncValueByCoefAndLv(basicThrowATKFuncCoefList, lv) * tmp1);
+        float throwPowerCoef = GetThrowPowerCoefById(itemId);
+        return Mathf.RoundToInt(MyMathf.GetFuncValueByCoefAndLv(basicThrowATKFuncCoefList, lv) * throwPowerCoef);
     }
     public int GetArrowFadeCoefById(int itemId)
     {
