@@ -88,7 +88,6 @@ public class MapDataItemLib
             //配方表
             xd2.LoadXml(xd.GetElementsByTagName("combineTable")[0].OuterXml);
             int combineRuleCount;
-            combineRuleCount = 0;
             combineRuleCount = xd2.GetElementsByTagName("e").Count;
             for (int i = 1; i < combineRuleCount + 1; i++)
             {
@@ -99,7 +98,6 @@ public class MapDataItemLib
             //人物面板参数
             xd2.LoadXml(xd.GetElementsByTagName("equipPositionStr")[0].OuterXml);
             int equipPositionCount;
-            equipPositionCount = 0;
             equipPositionCount = xd2.GetElementsByTagName("s").Count;
             for (int i = 1; i < equipPositionCount + 1; i++)
             {
