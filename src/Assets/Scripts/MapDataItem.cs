@@ -243,8 +243,7 @@ public class MapDataItem
         name = sl[1];                                               //名
         desc = sl[2];                                               //备注
         attriTypeStr = sl[3];
-        List<int> tmpList = new List<int>();
-        tmpList = MyStrFunc.GetSplitIntByChar(attriTypeStr, '|');   //数组读取
+        List<int> tmpList = MyStrFunc.GetSplitIntByChar(attriTypeStr, '|');   //数组读取
         for (int i = 1; i <= tmpList.Count; i++)
         {
             attriTypeList.Add((AttributeType)(tmpList[i-1]));
