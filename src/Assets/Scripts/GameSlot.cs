@@ -475,7 +475,7 @@ public class GameSlot
             }
             else
             {
-                return 1 / MyMathf.AverageDelat(shousu_time);
+                return 1 / MyMathf.AverageDelta(shousu_time);
             }
         }
     }

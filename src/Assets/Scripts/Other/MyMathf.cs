@@ -263,19 +263,19 @@ public class MyMathf
         return result;
     }
 
-    public static float AverageDelat(List<float> f)
+    public static float AverageDelta(List<float> f)
     {
         float resultDelta = 0;
         if(f.Count <= 1)
         {
             return 0;
         }
-        float delat = 0;
+        float delta = 0;
         for(int i = 1;i <= f.Count - 1;i++)
         {
-            delat += f[i] - f[i - 1];
+            delta += f[i] - f[i - 1];
         }   
-        resultDelta = delat/(f.Count - 1);
+        resultDelta = delta/(f.Count - 1);
         return resultDelta;
     }
 
