@@ -265,7 +265,6 @@ public class MyMathf
 
     public static float AverageDelta(List<float> f)
     {
-        float resultDelta = 0;
         if(f.Count <= 1)
         {
             return 0;
@@ -275,8 +274,7 @@ public class MyMathf
         {
             delta += f[i] - f[i - 1];
         }   
-        resultDelta = delta/(f.Count - 1);
-        return resultDelta;
+        return delta/(f.Count - 1);
     }
 
     
