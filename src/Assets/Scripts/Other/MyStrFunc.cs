@@ -83,18 +83,18 @@ public class MyStrFunc
         return result;
     }
 
-    public static List<string> devidedBigStrList = new List<string>();
-    public static void devideBigStrToLittlePack(string strToDevide)
+    public static List<string> dividedBigStrList = new List<string>();
+    public static void divideBigStrToLittlePack(string strToDivide)
     {
-        var packCount = Mathf.CeilToInt((float)strToDevide.Length / 500);
-        devidedBigStrList.Clear();
+        var packCount = Mathf.CeilToInt((float)strToDivide.Length / 500);
+        dividedBigStrList.Clear();
         if(packCount == 0)
             return;
         for(int i = 1; i <= packCount - 1; i++)
         {
-            devidedBigStrList.Add(strToDevide.Substring((i - 1) * 500, 500));
+            dividedBigStrList.Add(strToDivide.Substring((i - 1) * 500, 500));
         }
-        devidedBigStrList.Add(strToDevide.Substring((packCount - 1) * 500));
+        dividedBigStrList.Add(strToDivide.Substring((packCount - 1) * 500));
     }
 
     public static string ListIntCombineStr(List<int> listint)
