@@ -109,17 +109,17 @@ public class MyStrFunc
 
     public static string GetPlayTimeByFloat(float trueSec)
     {
-        int sec = 0;
+        int min = 0;
         int hour = 0;
-        sec = (Mathf.FloorToInt(Mathf.FloorToInt(trueSec)/60))%60;
+        min = (Mathf.FloorToInt(Mathf.FloorToInt(trueSec)/60))%60;
         hour = Mathf.FloorToInt(Mathf.FloorToInt(trueSec)/60/60);
         if(hour > 0)
         {
-            return hour +"小时" + sec +"分钟";
+            return hour +"小时" + min +"分钟";
         }
         else
         {
-            return sec +"分钟";
+            return min +"分钟";
         }
 
     }
