@@ -47,9 +47,9 @@ public class MapDataOfficialSlot
             {
                 xl.LoadXml(dataStr);
                 XmlNodeList mxl = xl.GetElementsByTagName("id");
-                int lenth = mxl.Count;
+                int length = mxl.Count;
 
-                for (int i = 1; i <= lenth; i++)//start from 1 need -1
+                for (int i = 1; i <= length; i++)//start from 1 need -1
                 {
                     itemId.Add(int.Parse((xl.GetElementsByTagName("id")[i - 1].InnerText)));
                     itemLv.Add(int.Parse(xl.GetElementsByTagName("lv")[i - 1].InnerText));
