@@ -89,7 +89,7 @@ public class MapDataAttriLib
         Debug.Log(outputStr);
     }
 
-    public string GetDescByAttirId(int id)
+    public string GetDescByAttriId(int id)
     {
         for (int i = 1; i <= attriList.Count; ++i)
         {
@@ -101,7 +101,7 @@ public class MapDataAttriLib
         return "";
     }
 
-    public string GetDescByAttirId(AttributeType type)
+    public string GetDescByAttriId(AttributeType type)
     {
         for (int i = 1; i <= attriList.Count; ++i)
         {
