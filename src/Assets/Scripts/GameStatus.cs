@@ -57,8 +57,8 @@ public class GameStatus{
             int num = 0;
             for (int n2 = 1; n2 <= SuperTextBullet.superTextBulletList.Count; n2++)
             {
-                if ((SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"].ToString())
-                ||(SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"].ToString()))
+                if ((SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"])
+                ||(SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"]))
                 {
                     num++;
                 }
