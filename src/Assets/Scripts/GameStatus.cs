@@ -54,16 +54,16 @@ public class GameStatus{
     public static bool monsterGetDamage = false;
     public static int weatherAbsorbTextBulletCount{
         get{
-            int num = 0;
-            for (int n2 = 1; n2 <= SuperTextBullet.superTextBulletList.Count; n2++)
+            int count = 0;
+            for (int i = 1; i <= SuperTextBullet.superTextBulletList.Count; i++)
             {
-                if ((SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"])
-                ||(SuperTextBullet.superTextBulletList[n2 - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"]))
+                if ((SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"])
+                ||(SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"]))
                 {
-                    num++;
+                    count++;
                 }
             }
-            return num;
+            return count;
         } 
     }
     public static SystemFunctionType GetSystemFunctionTypeByStr(string str)
