@@ -213,13 +213,13 @@ public class LoadManager : MonoBehaviour{
 
     private IEnumerator LoadLanguagePack()
     {
-        string text1 = "";
+        string url = "";
         if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows){
-            text1 = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_pack.txt";
+            url = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_pack.txt";
         }else if (Application.platform == RuntimePlatform.Android){
-            text1 = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_pack.txt";
+            url = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_pack.txt";
         }
-        WWW www = new WWW(text1);
+        WWW www = new WWW(url);
         yield return www;
         if ((www != null) && (string.IsNullOrEmpty(www.error))){
             SentenceBank.LoadData(www.text);
@@ -241,20 +241,20 @@ public class LoadManager : MonoBehaviour{
 
     //数据加载1：地图数据
     private IEnumerator LoadMapData(){
-        string text1 = "";
+        string url = "";
         if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows)
         {
-            text1 = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_mapdata.xml";
+            url = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_mapdata.xml";
         }else if (Application.platform == RuntimePlatform.Android){
-            text1 = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_mapdata.xml";
+            url = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_mapdata.xml";
         }
-        WWW www = new WWW(text1);
+        WWW www = new WWW(url);
         yield return www;
         if ((www != null) && (string.IsNullOrEmpty(www.error))){
-            string text2 = "";
-            text2 = www.text;
+            string mapDataStr = "";
+            mapDataStr = www.text;
             try{
-                MapDataLib.Load(text2);
+                MapDataLib.Load(mapDataStr);
                 print("map 1st success");
                 if (MapDataLib.errorId > 0){
                     TextBullet.printErrorInfoBullet("map xml error");
@@ -265,7 +265,7 @@ public class LoadManager : MonoBehaviour{
             }catch (XmlException ex) {
                 print(ex.Message);
                 try{
-                    MapDataLib.Load(text2.Remove(0, 1));
+                    MapDataLib.Load(mapDataStr.Remove(0, 1));
                     print("map 2nd success");
                     if (MapDataLib.errorId > 0){
                         TextBullet.printErrorInfoBullet("map xml error");
@@ -288,19 +288,19 @@ public class LoadManager : MonoBehaviour{
 
     //数据加载2：剧情数据
     private IEnumerator LoadStory(){
-        string text1 = "";
+        string url = "";
         if (SystemInfo.operatingSystemFamily == OperatingSystemFamily.Windows){
-            text1 = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_story.txt";
+            url = @"file://" + Application.dataPath + "/StreamingAssets/" + GameStatus.currentLanguageType.ToString() + "_story.txt";
         }else if (Application.platform == RuntimePlatform.Android){
-            text1 = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_story.txt";
+            url = Application.streamingAssetsPath + "/" + GameStatus.currentLanguageType.ToString() + "_story.txt";
         }
-        WWW www = new WWW(text1);
+        WWW www = new WWW(url);
         yield return www;
         if ((www != null) && (string.IsNullOrEmpty(www.error))){
-            string text2 = "";
-            text2 = www.text;
+            string storyStr = "";
+            storyStr = www.text;
             try{
-                MapStory.Load(text2);
+                MapStory.Load(storyStr);
                 if (MapStory.errorId > 0){
                     TextBullet.printErrorInfoBullet("story txt error");
                     GameStatus.CurrentSceneState = SceneState.loadingFailed;
