@@ -251,8 +251,7 @@ public class LoadManager : MonoBehaviour{
         WWW www = new WWW(url);
         yield return www;
         if ((www != null) && (string.IsNullOrEmpty(www.error))){
-            string mapDataStr = "";
-            mapDataStr = www.text;
+            string mapDataStr = www.text;
             try{
                 MapDataLib.Load(mapDataStr);
                 print("map 1st success");
@@ -297,8 +296,7 @@ public class LoadManager : MonoBehaviour{
         WWW www = new WWW(url);
         yield return www;
         if ((www != null) && (string.IsNullOrEmpty(www.error))){
-            string storyStr = "";
-            storyStr = www.text;
+            string storyStr = www.text;
             try{
                 MapStory.Load(storyStr);
                 if (MapStory.errorId > 0){
