@@ -218,7 +218,7 @@ public class MapDataItemLib
     public void Output()
     {
         string s = "";
-        Debug.Log(CombineTableStr2);
+        Debug.Log(CombineTableXmlStr);
         for (int i = 1; i <= count; i++)
         {
             s += "<e>"+item[i - 1].OutputStr+"</e>\n";
@@ -259,11 +259,11 @@ public class MapDataItemLib
         get
         {
             string s = "";
-            int count2 = combineTable.Count;
-            for (int i = 1; i <= count2; i++)
+            int ruleCount = combineTable.Count;
+            for (int i = 1; i <= ruleCount; i++)
             {
                 s = s + combineTable[i - 1].a + "#" + combineTable[i - 1].b + "#" + combineTable[i - 1].c + "#" + combineTable[i - 1].hintType;
-                if (i < count2)
+                if (i < ruleCount)
                 {
                     s += ",";
                 }
@@ -271,13 +271,13 @@ public class MapDataItemLib
             return s;
         }
     }
-    string CombineTableStr2
+    string CombineTableXmlStr
     {
         get
         {
             string s = "";
-            int count2 = combineTable.Count;
-            for (int i = 1; i <= count2; i++)
+            int ruleCount = combineTable.Count;
+            for (int i = 1; i <= ruleCount; i++)
             {
                 s = s + "<e>" + combineTable[i - 1].a + "#" + combineTable[i - 1].b + "#" + combineTable[i-1].c + "</e>";
             }
