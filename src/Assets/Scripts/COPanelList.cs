@@ -62,7 +62,7 @@ public partial class COPanelList : MonoBehaviour
         }
         GameSlot.dataBag.item[orderId - 1].exp = newItemData.progress;
 
-        Vector3 randomNightmareBubblePos = new Vector3(UnityEngine.Random.Range(-150, bubbleHeight), UnityEngine.Random.Range(-270, 270), 0);
+        Vector3 randomNightmareBubblePos = new Vector3(UnityEngine.Random.Range(-150, 150), UnityEngine.Random.Range(-270, 270), 0);
         #region 播放动画
         if (!isAuto && !isMute)
         {
@@ -216,7 +216,7 @@ public partial class COPanelList : MonoBehaviour
             }
             if (value > 0)
             {
-                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet("+" + value, 32, new Color(0.7f, 0.7f, doubleClickDelta), energyGotResultPosition));
+                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet("+" + value, 32, new Color(0.7f, 0.7f, 0.3f), energyGotResultPosition));
             }
             else
             {
@@ -241,7 +241,7 @@ public partial class COPanelList : MonoBehaviour
 
         for (int i = 1; i <= 4; i++)
         {
-            GameStatus.economyFlowEffectList.Add(new EconomyFlowEffect(expGotFlowStartPosition, endPos[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(doubleClickDelta, 0.5f), UnityEngine.Random.Range(doubleClickDelta, 0.5f), UnityEngine.Random.Range(doubleClickDelta, 0.5f))));
+            GameStatus.economyFlowEffectList.Add(new EconomyFlowEffect(expGotFlowStartPosition, endPos[i - 1], expGotResultPosition, new Color(UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f), UnityEngine.Random.Range(0.3f, 0.5f))));
         }
     }
 
