@@ -517,12 +517,12 @@ public partial class COPanelList : MonoBehaviour
     public void OpenPanelAutoForge()
     {
         GameSlot.shousu_time.Add(Time.time);
-        if (GameSlot.shousu_time.Count > 10)
+        if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
         {
             GameSlot.shousu_time.RemoveAt(0);
             shousuText.text = "每秒点击次数="+GameSlot.ClickPerSecond.ToString();
         }
-        if (GameSlot.ClickPerSecond >= 10)
+        if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
         {
             Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
             SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(),
@@ -614,12 +614,12 @@ public partial class COPanelList : MonoBehaviour
     public void OpenPanelAutoDissolve()
     {
         GameSlot.shousu_time.Add(Time.time);
-        if (GameSlot.shousu_time.Count > 10)
+        if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
         {
             GameSlot.shousu_time.RemoveAt(0);
             shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond.ToString();
         }
-        if (GameSlot.ClickPerSecond >= 10)
+        if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
         {
             Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
             SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(),

@@ -230,12 +230,12 @@ public partial class COPanelList : MonoBehaviour
 			if (Input.GetMouseButtonDown(0))
 			{
 				GameSlot.shousu_time.Add(Time.time);
-				if (GameSlot.shousu_time.Count > 10)
+				if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
 				{
 					GameSlot.shousu_time.RemoveAt(0);
 					this.shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
 				}
-				if (GameSlot.ClickPerSecond >= 10f)
+				if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
 				{
 					Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
 					SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(), 30, new Color(0.7f, 0.2f, 0.2f), this.forgeErrorPosition + new Vector3(0f, 200f, 0f), "cps", 0.5f, true));
