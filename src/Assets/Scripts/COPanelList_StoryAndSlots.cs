@@ -361,14 +361,14 @@ public partial class COPanelList : MonoBehaviour
             btnSaveLoadSlotBriefText[i - 1].text = GameSlot.GetSlotBriefStr(sid);
             btnSaveLoadSlotIdText[i - 1].text = "#" + sid;
         }
-        saveSlotPageStrText.text = "页：" + GameSlot.currentSlotPage + "/" + 20;
+        saveSlotPageStrText.text = "页：" + GameSlot.currentSlotPage + "/" + GameSlot.maxSlotPage;
     }
 
     public void SwitchSaveLoadSlotPage(int delta)
     {
         GameSlot.currentSlotPage += delta;
-        if (GameSlot.currentSlotPage < 1) GameSlot.currentSlotPage = 20;
-        if (GameSlot.currentSlotPage > 20) GameSlot.currentSlotPage = 1;
+        if (GameSlot.currentSlotPage < 1) GameSlot.currentSlotPage = GameSlot.maxSlotPage;
+        if (GameSlot.currentSlotPage > GameSlot.maxSlotPage) GameSlot.currentSlotPage = 1;
         UpdateSaveLoadSlotBriefText();
     }
 
