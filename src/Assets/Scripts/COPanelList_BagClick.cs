@@ -318,7 +318,7 @@ public partial class COPanelList : MonoBehaviour
                                         {
                                             upOrDown = 1;
                                         }
-                                        else if (GameStatus.currentCombineMode != 0)
+                                        else if (GameStatus.currentCombineMode != CombineBtnMode.pair)
                                         {
                                             if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
                                             {

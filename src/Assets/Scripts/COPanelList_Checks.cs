@@ -54,7 +54,7 @@ public partial class COPanelList : MonoBehaviour {
 				GameSlot.playerReadRushPower = GameSlot.defaultReadSpeed;
 			}
 		}
-		if (GameSlot.current_mss.functionOpenState == 11111) {
+		if (GameSlot.current_mss.functionOpenState == MapStory.lockAllFunctionNum) {
 			panelLockHint.transform.localScale = new Vector3(1, 1, 1);
 			for (int i = 1; i <= 4; i++) {
 				autoForgeTitleText[i - 1].text = "";
