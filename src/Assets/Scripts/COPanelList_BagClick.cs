@@ -35,7 +35,7 @@ public partial class COPanelList : MonoBehaviour
                                 {
                                     if (MapDataLib.mdItemLib.item[itemId2 - 1].isLive == 0)
                                     {
-                                        dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                        dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                         dragHintText[0].text = SentenceBank.pack.sentences["copy"].ToString() + MapDataLib.mdItemLib.item[itemId2 - 1].name;
                                         dragHintBack[0].transform.localScale = Vector3.one;
                                         dragHintBack[1].transform.localScale = Vector3.zero;
@@ -59,15 +59,15 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localScale = Vector3.zero;
                                                 dragHintBack[1].transform.localScale = Vector3.one;
-                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                 dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.pair)
                                             {
                                                 if (num == 1 || num == 2)
                                                 {
-                                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
-                                                    dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
+                                                    dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                     dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
                                                     dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
                                                     if (num == 1)
@@ -89,7 +89,7 @@ public partial class COPanelList : MonoBehaviour
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.combine_first)
                                             {
-                                                dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                 dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
                                                 dragHintBack[0].transform.localScale = Vector3.one;
                                                 dragHintBack[1].transform.localScale = Vector3.zero;
@@ -98,13 +98,13 @@ public partial class COPanelList : MonoBehaviour
                                             {
                                                 dragHintBack[0].transform.localScale = Vector3.zero;
                                                 dragHintBack[1].transform.localScale = Vector3.one;
-                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                 dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
                                             }
                                         }
                                         else if (hintType == CombineHintType.combine)
                                         {
-                                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                             dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
                                             dragHintBack[0].transform.localScale = Vector3.one;
                                             dragHintBack[1].transform.localScale = Vector3.zero;
@@ -113,7 +113,7 @@ public partial class COPanelList : MonoBehaviour
                                         {
                                             dragHintBack[0].transform.localScale = Vector3.zero;
                                             dragHintBack[1].transform.localScale = Vector3.one;
-                                            dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                            dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                             dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
                                         }
                                     }
@@ -121,7 +121,7 @@ public partial class COPanelList : MonoBehaviour
                                     {
                                         dragHintBack[0].transform.localScale = Vector3.zero;
                                         dragHintBack[1].transform.localScale = Vector3.one;
-                                        dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                        dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                         dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
                                     }
                                 }
@@ -129,7 +129,7 @@ public partial class COPanelList : MonoBehaviour
                                 {
                                     dragHintBack[0].transform.localScale = Vector3.one;
                                     dragHintBack[1].transform.localScale = Vector3.zero;
-                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                    dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                     dragHintText[0].text = SentenceBank.pack.sentences["combine_not_open"].ToString();
                                 }
                             }
@@ -137,7 +137,7 @@ public partial class COPanelList : MonoBehaviour
                             {
                                 dragHintBack[0].transform.localScale = Vector3.zero;
                                 dragHintBack[1].transform.localScale = Vector3.one;
-                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt((float)endPositionId / 4f) * 120, 0f);
+                                dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                 dragHintText[1].text = SentenceBank.pack.sentences["move"].ToString();
                             }
                         }
@@ -145,7 +145,7 @@ public partial class COPanelList : MonoBehaviour
                         {
                             dragHintBack[0].transform.localScale = Vector3.one;
                             dragHintBack[1].transform.localScale = Vector3.zero;
-                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (startPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt((float)startPositionId / 4f) * 120, 0f);
+                            dragHintBack[0].transform.localPosition = new Vector3(-180 + (startPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(startPositionId / 4f) * 120, 0f);
                             dragHintText[0].text = SentenceBank.pack.sentences["choosing"].ToString() + MapDataLib.mdItemLib.item[itemId - 1].name;
                         }
                     }

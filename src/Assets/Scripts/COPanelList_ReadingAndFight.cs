@@ -435,7 +435,7 @@ public partial class COPanelList : MonoBehaviour
             this.StopCoroutine("enemyGetDamageCR");
             this.StopCoroutine("enemyDeadCR");
             this.StartCoroutine("enemyDeadCR");
-            int num = Mathf.RoundToInt((float)(GameSlot.dataBag.CurrentAddExp * (100 + GameSlot.dataBag.hero.AbyssExpBonus)) / 100f);
+            int num = Mathf.RoundToInt(GameSlot.dataBag.CurrentAddExp * (100 + GameSlot.dataBag.hero.AbyssExpBonus) / 100f);
             Debug.Log("addExp =" + num);
             GameSlot.dataBag.currentExpGot += num;
             this.AbyssDropItem();
@@ -495,7 +495,7 @@ public partial class COPanelList : MonoBehaviour
                 if (this.abyssNextHitDieWarningCD > 2f)
                 {
                     this.abyssNextHitDieWarningCD -= 2f;
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, (float)(-100 - GameStatus.weatherAbsorbTextBulletCount * 40), 0f), "", 0.5f, false));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100 - GameStatus.weatherAbsorbTextBulletCount * 40, 0f), "", 0.5f, false));
                 }
             }
             else
@@ -527,7 +527,7 @@ public partial class COPanelList : MonoBehaviour
                 if (this.abyssNextHitDieWarningCD > 1f)
                 {
                     this.abyssNextHitDieWarningCD -= 1f;
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, (float)(-100 - GameStatus.weatherAbsorbTextBulletCount * 40), 0f), "", 0.5f, false));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100 - GameStatus.weatherAbsorbTextBulletCount * 40, 0f), "", 0.5f, false));
                 }
             }
         }
@@ -623,7 +623,7 @@ public partial class COPanelList : MonoBehaviour
     {
         this.abyss_name_self_text.text = GameSlot.dataBag.hero.NameWithLv;
         this.abyss_hp_self_text.text = GameSlot.dataBag.hero.hp + "/" + GameSlot.dataBag.hero.HPMaxWithEquipment;
-        if (Mathf.FloorToInt(Mathf.Log10((float)GameSlot.dataBag.hero.hp)) + Mathf.FloorToInt(Mathf.Log10((float)GameSlot.dataBag.hero.HPMaxWithEquipment)) + 2 >= 10)
+        if (Mathf.FloorToInt(Mathf.Log10(GameSlot.dataBag.hero.hp)) + Mathf.FloorToInt(Mathf.Log10(GameSlot.dataBag.hero.HPMaxWithEquipment)) + 2 >= 10)
         {
             this.abyss_hp_self_text.fontSize = 18;
         }
@@ -644,7 +644,7 @@ public partial class COPanelList : MonoBehaviour
         }
         this.abyss_name_enemy_text.text = GameSlot.dataBag.monster.NameWithLv;
         this.abyss_hp_enemy_text.text = GameSlot.dataBag.monster.hp + "/" + GameSlot.dataBag.monster.HPMaxWithEquipment;
-        if (Mathf.FloorToInt(Mathf.Log10((float)GameSlot.dataBag.monster.hp)) + Mathf.FloorToInt(Mathf.Log10((float)GameSlot.dataBag.monster.HPMaxWithEquipment)) + 2 >= 10)
+        if (Mathf.FloorToInt(Mathf.Log10(GameSlot.dataBag.monster.hp)) + Mathf.FloorToInt(Mathf.Log10(GameSlot.dataBag.monster.HPMaxWithEquipment)) + 2 >= 10)
         {
             this.abyss_hp_enemy_text.fontSize = 18;
         }

@@ -233,7 +233,7 @@ public partial class COPanelList : MonoBehaviour
     public void ChangeHeroHeightInAbyssFightUISetting(int delta)
     {
         Rect newRect = MapDataLib.abyss.abyssHeroList[editAbyssHeroId - 1].fightUIRect;
-        newRect = new Rect(newRect.x,newRect.y,newRect.width,(float)newRect.height + delta);
+        newRect = new Rect(newRect.x,newRect.y,newRect.width,newRect.height + delta);
         MapDataLib.abyss.abyssHeroList[editAbyssHeroId - 1].fightUIRect = newRect;
         abyssFightUISettingHeightText.text = newRect.height.ToString();
         heroBody.GetComponent<RectTransform>().sizeDelta = new Vector2(newRect.width, newRect.height);

@@ -456,9 +456,9 @@ public partial class COPanelList : MonoBehaviour
 		{
 			GameSlot.energyRecoverCD += Time.deltaTime + GameSlot.RealReadRushPower;
 		}
-		if (GameSlot.energyRecoverCD >= (float)recoverInterval)
+		if (GameSlot.energyRecoverCD >= recoverInterval)
 		{
-			GameSlot.energyRecoverCD -= (float)recoverInterval;
+			GameSlot.energyRecoverCD -= recoverInterval;
 			int energy = 5 + GameSlot.dataBag.GetTotalEnergyRecoverPlus();
 			this.BagAddEnergy(energy, false);
 		}
