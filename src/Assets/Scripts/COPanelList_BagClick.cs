@@ -22,40 +22,40 @@ public partial class COPanelList : MonoBehaviour
                 {
                     endPosition = Input.mousePosition;
                     endPositionId = GetCellClickPosition(Input.mousePosition);
-                    int num = GetUpOrDown(Input.mousePosition);
-                    int itemId = GameSlot.dataBag.GetItemId(startPositionId);
-                    int itemId2 = GameSlot.dataBag.GetItemId(endPositionId);
-                    if (itemId > 0)
+                    int upOrDown = GetUpOrDown(Input.mousePosition);
+                    int startItemId = GameSlot.dataBag.GetItemId(startPositionId);
+                    int endItemId = GameSlot.dataBag.GetItemId(endPositionId);
+                    if (startItemId > 0)
                     {
                         if (Vector3.Distance(startPosition, endPosition) > 30f && startPositionId != endPositionId)
                         {
-                            if (itemId2 > 0)
+                            if (endItemId > 0)
                             {
-                                if (itemId == 8 && itemId2 != 8)
+                                if (startItemId == 8 && endItemId != 8)
                                 {
-                                    if (MapDataLib.mdItemLib.item[itemId2 - 1].isLive == 0)
+                                    if (MapDataLib.mdItemLib.item[endItemId - 1].isLive == 0)
                                     {
                                         dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
-                                        dragHintText[0].text = SentenceBank.pack.sentences["copy"].ToString() + MapDataLib.mdItemLib.item[itemId2 - 1].name;
+                                        dragHintText[0].text = SentenceBank.pack.sentences["copy"].ToString() + MapDataLib.mdItemLib.item[endItemId - 1].name;
                                         dragHintBack[0].transform.localScale = Vector3.one;
                                         dragHintBack[1].transform.localScale = Vector3.zero;
                                     }
                                 }
                                 else if (GameSlot.IsOpenCombine)
                                 {
-                                    CombineRule combineRule = MapDataLib.mdItemLib.GetNewItemId(itemId, itemId2);
+                                    CombineRule combineRule = MapDataLib.mdItemLib.GetNewItemId(startItemId, endItemId);
                                     int c = combineRule.c;
                                     CombineHintType hintType = combineRule.hintType;
-                                    bool flag = false;
-                                    if (itemId2 < 9 && itemId > 9)
+                                    bool isFeedOnly = false;
+                                    if (endItemId < 9 && startItemId > 9)
                                     {
-                                        flag = true;
+                                        isFeedOnly = true;
                                     }
-                                    if (c != itemId2)
+                                    if (c != endItemId)
                                     {
                                         if (GameSlot.IsOpenAdvanceCombine)
                                         {
-                                            if (flag)
+                                            if (isFeedOnly)
                                             {
                                                 dragHintBack[0].transform.localScale = Vector3.zero;
                                                 dragHintBack[1].transform.localScale = Vector3.one;
@@ -64,18 +64,18 @@ public partial class COPanelList : MonoBehaviour
                                             }
                                             else if (GameStatus.currentCombineMode == CombineBtnMode.pair)
                                             {
-                                                if (num == 1 || num == 2)
+                                                if (upOrDown == 1 || upOrDown == 2)
                                                 {
                                                     dragHintBack[0].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                     dragHintBack[1].transform.localPosition = new Vector3(-180 + (endPositionId - 1) % 4 * 120, 270 - Mathf.CeilToInt(endPositionId / 4f) * 120, 0f);
                                                     dragHintText[0].text = SentenceBank.pack.sentences[combineRule.hintType.ToString()].ToString() + MapDataLib.mdItemLib.item[c - 1].name;
                                                     dragHintText[1].text = SentenceBank.pack.sentences["feed_exp"].ToString();
-                                                    if (num == 1)
+                                                    if (upOrDown == 1)
                                                     {
                                                         dragHintBack[0].transform.localScale = Vector3.one * 1.2f;
                                                         dragHintBack[1].transform.localScale = Vector3.one * 0.8f;
                                                     }
-                                                    else if (num == 2)
+                                                    else if (upOrDown == 2)
                                                     {
                                                         dragHintBack[0].transform.localScale = Vector3.one * 0.8f;
                                                         dragHintBack[1].transform.localScale = Vector3.one * 1.2f;
@@ -146,7 +146,7 @@ public partial class COPanelList : MonoBehaviour
                             dragHintBack[0].transform.localScale = Vector3.one;
                             dragHintBack[1].transform.localScale = Vector3.zero;
                             dragHintBack[0].transform.localPosition = new Vector3(-180 + (startPositionId - 1) % 4 * 120, 330 - Mathf.CeilToInt(startPositionId / 4f) * 120, 0f);
-                            dragHintText[0].text = SentenceBank.pack.sentences["choosing"].ToString() + MapDataLib.mdItemLib.item[itemId - 1].name;
+                            dragHintText[0].text = SentenceBank.pack.sentences["choosing"].ToString() + MapDataLib.mdItemLib.item[startItemId - 1].name;
                         }
                     }
                     else
@@ -164,24 +164,24 @@ public partial class COPanelList : MonoBehaviour
                 {
                     if (startPositionId > 0)
                     {
-                        int itemId3 = GameSlot.dataBag.GetItemId(startPositionId);
-                        if (itemId3 > 0)
+                        int draggedItemId = GameSlot.dataBag.GetItemId(startPositionId);
+                        if (draggedItemId > 0)
                         {
                             for (int i = 2; i <= 4; i++)
                             {
                                 dragHintBack[i].transform.localScale = Vector3.one;
                             }
-                            if (MapDataLib.mdItemLib.item[itemId3 - 1].IsFoodOrPotion)
+                            if (MapDataLib.mdItemLib.item[draggedItemId - 1].IsFoodOrPotion)
                             {
                                 dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_use"].ToString();
                                 dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
                             }
-                            else if (MapDataLib.mdItemLib.item[itemId3 - 1].IsArrowBag || MapDataLib.mdItemLib.item[itemId3 - 1].IsStoneItem || MapDataLib.mdItemLib.item[itemId3 - 1].IsPoisonItem)
+                            else if (MapDataLib.mdItemLib.item[draggedItemId - 1].IsArrowBag || MapDataLib.mdItemLib.item[draggedItemId - 1].IsStoneItem || MapDataLib.mdItemLib.item[draggedItemId - 1].IsPoisonItem)
                             {
                                 dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_self"].ToString();
                                 dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
                             }
-                            else if (MapDataLib.mdItemLib.item[itemId3 - 1].IsEquipment)
+                            else if (MapDataLib.mdItemLib.item[draggedItemId - 1].IsEquipment)
                             {
                                 dragHintText[2].text = SentenceBank.pack.sentences["abyss_drag_hint_equip"].ToString();
                                 dragHintText[3].text = SentenceBank.pack.sentences["abyss_drag_hint_throw_enemy"].ToString();
@@ -195,41 +195,41 @@ public partial class COPanelList : MonoBehaviour
                         }
                         else
                         {
-                            for (int j = 2; j <= 4; j++)
+                            for (int i = 2; i <= 4; i++)
                             {
-                                dragHintBack[j].transform.localScale = Vector3.zero;
+                                dragHintBack[i].transform.localScale = Vector3.zero;
                             }
                         }
                     }
                     else
                     {
-                        for (int k = 2; k <= 4; k++)
+                        for (int i = 2; i <= 4; i++)
                         {
-                            dragHintBack[k].transform.localScale = Vector3.zero;
+                            dragHintBack[i].transform.localScale = Vector3.zero;
                         }
                     }
                 }
                 else
                 {
-                    for (int l = 2; l <= 4; l++)
+                    for (int i = 2; i <= 4; i++)
                     {
-                        dragHintBack[l].transform.localScale = Vector3.zero;
+                        dragHintBack[i].transform.localScale = Vector3.zero;
                     }
                 }
                 if (Input.GetMouseButton(1))
                 {
                     hasClickDown = false;
-                    for (int m = 1; m <= dragHintBack.Count; m++)
+                    for (int i = 1; i <= dragHintBack.Count; i++)
                     {
-                        dragHintBack[m - 1].transform.localScale = Vector3.zero;
+                        dragHintBack[i - 1].transform.localScale = Vector3.zero;
                     }
                 }
             }
             else if (Input.GetMouseButtonUp(0))
             {
-                for (int n = 1; n <= dragHintBack.Count; n++)
+                for (int i = 1; i <= dragHintBack.Count; i++)
                 {
-                    dragHintBack[n - 1].transform.localScale = Vector3.zero;
+                    dragHintBack[i - 1].transform.localScale = Vector3.zero;
                 }
                 if (GetCellClickPosition(Input.mousePosition) > 0 && hasClickDown)
                 {
@@ -288,14 +288,14 @@ public partial class COPanelList : MonoBehaviour
                             }
                             else
                             {
-                                int itemId4 = GameSlot.dataBag.GetItemId(startPositionId);
-                                int itemId5 = GameSlot.dataBag.GetItemId(endPositionId);
-                                if (itemId4 == 8 && itemId5 != 8)
+                                int startItemId = GameSlot.dataBag.GetItemId(startPositionId);
+                                int endItemId = GameSlot.dataBag.GetItemId(endPositionId);
+                                if (startItemId == 8 && endItemId != 8)
                                 {
-                                    if (MapDataLib.mdItemLib.item[itemId5 - 1].isLive == 0)
+                                    if (MapDataLib.mdItemLib.item[endItemId - 1].isLive == 0)
                                     {
-                                        int itemOrderId2 = GameSlot.dataBag.GetItemOrderId(startPositionId);
-                                        GameSlot.dataBag.item[itemOrderId2 - 1].id = itemId5;
+                                        int itemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                                        GameSlot.dataBag.item[itemOrderId - 1].id = endItemId;
                                         GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
                                     }
                                 }
@@ -329,8 +329,8 @@ public partial class COPanelList : MonoBehaviour
                                                 upOrDown = 2;
                                             }
                                         }
-                                        CombineHintType hintType2 = MapDataLib.mdItemLib.GetNewItemId(itemId4, itemId5).hintType;
-                                        if (hintType2 == CombineHintType.combine || hintType2 == CombineHintType.none)
+                                        CombineHintType hintType = MapDataLib.mdItemLib.GetNewItemId(startItemId, endItemId).hintType;
+                                        if (hintType == CombineHintType.combine || hintType == CombineHintType.none)
                                         {
                                             CombineTwoItem(startPositionId, endPositionId, upOrDown);
                                         }
@@ -379,23 +379,23 @@ public partial class COPanelList : MonoBehaviour
                     }
                     else
                     {
-                        int itemOrderId3 = GameSlot.dataBag.GetItemOrderId(startPositionId);
-                        if (itemOrderId3 <= 0)
+                        int itemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
+                        if (itemOrderId <= 0)
                         {
                             return;
                         }
-                        int id2 = GameSlot.dataBag.item[itemOrderId3 - 1].id;
-                        int lv2 = GameSlot.dataBag.item[itemOrderId3 - 1].lv;
-                        string name2 = GameSlot.dataBag.item[itemOrderId3 - 1].Name;
+                        int itemId = GameSlot.dataBag.item[itemOrderId - 1].id;
+                        int itemLv = GameSlot.dataBag.item[itemOrderId - 1].lv;
+                        string itemName = GameSlot.dataBag.item[itemOrderId - 1].Name;
                         if (endPosition.y < 480f)
                         {
                             GameSlot.ToConfirmThrowItemOrderId = GameSlot.dataBag.GetItemOrderId(startPositionId);
                             _ = GameSlot.dataBag.item[GameSlot.ToConfirmThrowItemOrderId - 1].Name;
-                            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["confirm_throw_title"].ToString(), SentenceBank.pack.sentences["confirm_throw_sentence2"].ToString().Replace("$i", name2), SystemFunctionType.confirmThrowItem, false));
+                            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["confirm_throw_title"].ToString(), SentenceBank.pack.sentences["confirm_throw_sentence2"].ToString().Replace("$i", itemName), SystemFunctionType.confirmThrowItem, false));
                         }
                         else if (endPosition.x <= 270f)
                         {
-                            if ((MapDataLib.mdItemLib.item[id2 - 1].id == 80 || MapDataLib.mdItemLib.item[id2 - 1].id == 90) && GameSlot.dataBag.hero.GetMinLevelEquipId <= 0)
+                            if ((MapDataLib.mdItemLib.item[itemId - 1].id == 80 || MapDataLib.mdItemLib.item[itemId - 1].id == 90) && GameSlot.dataBag.hero.GetMinLevelEquipId <= 0)
                             {
                                 if (GameSlot.dataBag.hero.MaxEquipLv > 0)
                                 {
@@ -408,39 +408,39 @@ public partial class COPanelList : MonoBehaviour
                                     return;
                                 }
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsStoneItem)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsStoneItem)
                             {
-                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
-                                GameSlot.dataBag.hero.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(id2, lv2), Random.Range(2, 6), 0, true, 1f);
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
+                                GameSlot.dataBag.hero.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, itemLv), Random.Range(2, 6), 0, true, 1f);
                                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_throw_attack"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(-50f, 0f, 0f), "", 0.5f));
                                 GameSlot.dataBag.hero.GetPoison(dataItem);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsEquipment)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsEquipment)
                             {
-                                GameSlot.dataBag.ExchangeEquipment(-1, MapDataLib.mdItemLib.item[id2 - 1].EquipTypeInt, itemOrderId3);
+                                GameSlot.dataBag.ExchangeEquipment(-1, MapDataLib.mdItemLib.item[itemId - 1].EquipTypeInt, itemOrderId);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsInstantItem && !MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsInstantItem && !MapDataLib.mdItemLib.item[itemId - 1].IsArrowBag)
                             {
-                                DataItem dataItem2 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
-                                GameSlot.dataBag.hero.RecoverFromFood(dataItem2, ThrowItemFromType.bag);
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
+                                GameSlot.dataBag.hero.RecoverFromFood(dataItem, ThrowItemFromType.bag);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsArrowBag)
                             {
-                                DataItem dataItem3 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.item[itemOrderId3 - 1].UseArrow();
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.item[itemOrderId - 1].UseArrow();
                                 GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
-                                if (GameSlot.dataBag.item[itemOrderId3 - 1].lv == 0)
+                                if (GameSlot.dataBag.item[itemOrderId - 1].lv == 0)
                                 {
-                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
                                 }
-                                GameSlot.dataBag.hero.RemoveHP(10 + dataItem3.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
+                                GameSlot.dataBag.hero.RemoveHP(10 + dataItem.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
                                 UpdateCurrentItemValue(startPositionId);
-                                GameSlot.dataBag.hero.RecoverFromFood(dataItem3, ThrowItemFromType.bag);
+                                GameSlot.dataBag.hero.RecoverFromFood(dataItem, ThrowItemFromType.bag);
                                 UpdateAbyssBasicValue();
                             }
                         }
@@ -448,44 +448,44 @@ public partial class COPanelList : MonoBehaviour
                         {
                             int currentMonsterId = GameSlot.dataBag.currentMonsterId;
                             int monsterId = GameSlot.dataBag.CurrentAbyssStage.monsterList[currentMonsterId - 1];
-                            string name3 = MapDataLib.abyss.abyssHeroList[monsterId - 1].name;
-                            if (MapDataLib.mdItemLib.item[id2 - 1].IsStoneItem || MapDataLib.mdItemLib.item[id2 - 1].IsTrap)
+                            string monsterName = MapDataLib.abyss.abyssHeroList[monsterId - 1].name;
+                            if (MapDataLib.mdItemLib.item[itemId - 1].IsStoneItem || MapDataLib.mdItemLib.item[itemId - 1].IsTrap)
                             {
-                                DataItem dataItem4 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
-                                GameSlot.dataBag.monster.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(id2, lv2), Random.Range(2, 6), 0, true, 1f);
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
+                                GameSlot.dataBag.monster.RemoveHP(MapDataLib.mdItemLib.GetThrowAtkValueByIdAndLv(itemId, itemLv), Random.Range(2, 6), 0, true, 1f);
                                 SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["abyss_throw_attack"].ToString(), 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(50f, 0f, 0f), "", 0.5f));
-                                GameSlot.dataBag.monster.GetPoison(dataItem4);
+                                GameSlot.dataBag.monster.GetPoison(dataItem);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsEquipment)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsEquipment)
                             {
-                                GameSlot.dataBag.ExchangeEquipment(1, MapDataLib.mdItemLib.item[id2 - 1].EquipTypeInt, itemOrderId3);
+                                GameSlot.dataBag.ExchangeEquipment(1, MapDataLib.mdItemLib.item[itemId - 1].EquipTypeInt, itemOrderId);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsInstantItem && !MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsInstantItem && !MapDataLib.mdItemLib.item[itemId - 1].IsArrowBag)
                             {
-                                DataItem dataItem5 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
-                                if (MapDataLib.mdItemLib.item[id2 - 1].IsFoodOrPotion)
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
+                                if (MapDataLib.mdItemLib.item[itemId - 1].IsFoodOrPotion)
                                 {
-                                    COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_monster_pick_up_title"].ToString(), SentenceBank.pack.sentences["abyss_monster_pick_up_food"].ToString().Replace("n", name3).Replace("f", name2), SystemFunctionType.none, false));
+                                    COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["abyss_monster_pick_up_title"].ToString(), SentenceBank.pack.sentences["abyss_monster_pick_up_food"].ToString().Replace("n", monsterName).Replace("f", itemName), SystemFunctionType.none, false));
                                 }
-                                GameSlot.dataBag.monster.RecoverFromFood(dataItem5, ThrowItemFromType.bag);
+                                GameSlot.dataBag.monster.RecoverFromFood(dataItem, ThrowItemFromType.bag);
                                 UpdateAbyssBasicValue();
                             }
-                            else if (MapDataLib.mdItemLib.item[id2 - 1].IsArrowBag)
+                            else if (MapDataLib.mdItemLib.item[itemId - 1].IsArrowBag)
                             {
                                 Debug.Log("throw enemy arrowbag");
-                                DataItem dataItem6 = new DataItem(GameSlot.dataBag.item[itemOrderId3 - 1]);
-                                GameSlot.dataBag.item[itemOrderId3 - 1].UseArrow();
+                                DataItem dataItem = new DataItem(GameSlot.dataBag.item[itemOrderId - 1]);
+                                GameSlot.dataBag.item[itemOrderId - 1].UseArrow();
                                 GameSlot.dataBag.boardHasChanged[startPositionId - 1] = true;
-                                if (GameSlot.dataBag.item[itemOrderId3 - 1].lv == 0)
+                                if (GameSlot.dataBag.item[itemOrderId - 1].lv == 0)
                                 {
-                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId3);
+                                    GameSlot.dataBag.RemoveItemByOrder(itemOrderId);
                                 }
-                                GameSlot.dataBag.monster.RemoveHP(10 + dataItem6.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
-                                GameSlot.dataBag.monster.RecoverFromFood(dataItem6, ThrowItemFromType.bag);
+                                GameSlot.dataBag.monster.RemoveHP(10 + dataItem.GetValueByAttribute(AttributeType.arrow_atk)[0], Random.Range(2, 6), 0, true, 0.1f);
+                                GameSlot.dataBag.monster.RecoverFromFood(dataItem, ThrowItemFromType.bag);
                                 UpdateCurrentItemValue(startPositionId);
                                 UpdateAbyssBasicValue();
                             }
