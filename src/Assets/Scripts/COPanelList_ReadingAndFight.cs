@@ -64,18 +64,18 @@ public partial class COPanelList : MonoBehaviour
             this.authorInfoTitle.transform.localPosition = Vector3.Lerp(this.authorInfoTitle.transform.localPosition, this.authorInfoTitleTargetPosition, Mathf.Min(1f, 15f * Time.deltaTime));
             this.otherAuthorInfo.transform.localPosition = Vector3.Lerp(this.otherAuthorInfo.transform.localPosition, this.otherAuthorInfoTargetPosition, Mathf.Min(1f, 15f * Time.deltaTime));
             this.btn_closeAuthorInfo.transform.localScale = Vector3.Lerp(this.btn_closeAuthorInfo.transform.localScale, new Vector3(1f, 1f, 1f), Mathf.Min(1f, 15f * Time.deltaTime));
-            for (int j = 1; j <= 3; j++)
+            for (int i = 1; i <= 3; i++)
             {
-                this.mainAuthor[j - 1].transform.localPosition = Vector3.Lerp(this.mainAuthor[j - 1].transform.localPosition, this.mainAuthorTargetPositionIn[j - 1], Mathf.Min(1f, 15f * Time.deltaTime));
+                this.mainAuthor[i - 1].transform.localPosition = Vector3.Lerp(this.mainAuthor[i - 1].transform.localPosition, this.mainAuthorTargetPositionIn[i - 1], Mathf.Min(1f, 15f * Time.deltaTime));
             }
             yield return 0;
         }
         this.authorInfoTitle.transform.localPosition = this.authorInfoTitleTargetPosition;
         this.otherAuthorInfo.transform.localPosition = this.otherAuthorInfoTargetPosition;
         this.btn_closeAuthorInfo.transform.localScale = new Vector3(1f, 1f, 1f);
-        for (int k = 1; k <= 3; k++)
+        for (int i = 1; i <= 3; i++)
         {
-            this.mainAuthor[k - 1].transform.localPosition = this.mainAuthorTargetPositionIn[k - 1];
+            this.mainAuthor[i - 1].transform.localPosition = this.mainAuthorTargetPositionIn[i - 1];
         }
         yield break;
     }
@@ -107,10 +107,10 @@ public partial class COPanelList : MonoBehaviour
         this.authorInfoTitle.transform.localPosition = this.authorInfoTitleStartPosition;
         this.otherAuthorInfo.transform.localPosition = this.otherAuthorInfoStartPosition;
         this.btn_closeAuthorInfo.transform.localScale = new Vector3(0f, 0f, 1f);
-        for (int j = 1; j <= 3; j++)
+        for (int i = 1; i <= 3; i++)
         {
-            this.mainAuthor[j - 1].transform.localPosition = this.mainAuthorTargetPositionOut[j - 1];
-            this.mainAuthor[j - 1].transform.localRotation = Quaternion.Euler(this.mainAuthorTargetRotationOut[j - 1]);
+            this.mainAuthor[i - 1].transform.localPosition = this.mainAuthorTargetPositionOut[i - 1];
+            this.mainAuthor[i - 1].transform.localRotation = Quaternion.Euler(this.mainAuthorTargetRotationOut[i - 1]);
         }
         GameStatus.CurrentSceneState = SceneState.title;
         yield break;
@@ -435,9 +435,9 @@ public partial class COPanelList : MonoBehaviour
             this.StopCoroutine("enemyGetDamageCR");
             this.StopCoroutine("enemyDeadCR");
             this.StartCoroutine("enemyDeadCR");
-            int num = Mathf.RoundToInt(GameSlot.dataBag.CurrentAddExp * (100 + GameSlot.dataBag.hero.AbyssExpBonus) / 100f);
-            Debug.Log("addExp =" + num);
-            GameSlot.dataBag.currentExpGot += num;
+            int addExp = Mathf.RoundToInt(GameSlot.dataBag.CurrentAddExp * (100 + GameSlot.dataBag.hero.AbyssExpBonus) / 100f);
+            Debug.Log("addExp =" + addExp);
+            GameSlot.dataBag.currentExpGot += addExp;
             this.AbyssDropItem();
             GameSlot.dataBag.currentMonsterId++;
             if (GameSlot.dataBag.currentMonsterId > GameSlot.dataBag.CurrentAbyssStage.monsterList.Count)
@@ -469,10 +469,10 @@ public partial class COPanelList : MonoBehaviour
                 GameSlot.dataBag.FadeHideScroll();
                 GameSound.NewMusicPage(GameSlot.dataBag.CurrentAbyssStage.BGMId);
                 GameSlot.SaveSlot(-1);
-                int num2 = GameSlot.dataBag.CurrentAbyssStage.monsterList[currentMonsterId - 2];
-                string name = MapDataLib.abyss.abyssHeroList[num2 - 1].name;
-                string text2 = SentenceBank.pack.sentences["abyss_complete_monster_title"].ToString().Replace("n", name);
-                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -180f, 0f), "", 0.5f, false));
+                int monsterId = GameSlot.dataBag.CurrentAbyssStage.monsterList[currentMonsterId - 2];
+                string name = MapDataLib.abyss.abyssHeroList[monsterId - 1].name;
+                string text = SentenceBank.pack.sentences["abyss_complete_monster_title"].ToString().Replace("n", name);
+                SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 22, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -180f, 0f), "", 0.5f, false));
                 this.LoadNextMonsterForPreview();
             }
         }
@@ -521,13 +521,13 @@ public partial class COPanelList : MonoBehaviour
             this.abyss_countDown_skip.transform.localScale = Vector3.zero;
             if (GameSlot.dataBag.hero.hp <= GameSlot.dataBag.monster.NextPredictAtk - GameSlot.dataBag.hero.Defence)
             {
-                string text2 = SentenceBank.pack.sentences["abyss_hp_next_will_die_warning"].ToString();
-                this.abyss_countDown_text.text = text2;
+                string text = SentenceBank.pack.sentences["abyss_hp_next_will_die_warning"].ToString();
+                this.abyss_countDown_text.text = text;
                 this.abyssNextHitDieWarningCD += Time.deltaTime;
                 if (this.abyssNextHitDieWarningCD > 1f)
                 {
                     this.abyssNextHitDieWarningCD -= 1f;
-                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text2, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100 - GameStatus.weatherAbsorbTextBulletCount * 40, 0f), "", 0.5f, false));
+                    SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(text, 39, new Color(0.7f, 0.2f, 0.2f), new Vector3(0f, -100 - GameStatus.weatherAbsorbTextBulletCount * 40, 0f), "", 0.5f, false));
                 }
             }
         }
