@@ -17,27 +17,27 @@ public partial class COPanelList : MonoBehaviour
 			this.otherModePanel[i - 1].transform.localPosition = this.otherModePanelHidePosition[i - 1];
 		}
 		this.otherModeExitBack.transform.localScale = Vector3.zero;
-		for (int j = 1; j <= 6; j++)
+		for (int i = 1; i <= 6; i++)
 		{
-			this.bubbleArray[j - 1] = null;
-			this.bubbleUnitArray[j - 1] = null;
+			this.bubbleArray[i - 1] = null;
+			this.bubbleUnitArray[i - 1] = null;
 		}
 		ColorUtility.TryParseHtmlString(this.std_color_str_1, out this.std_color_1);
 		ColorUtility.TryParseHtmlString(this.std_color_str_2, out this.std_color_2);
-		for (int l = 1; l <= 3; l++)
+		for (int i = 1; i <= 3; i++)
 		{
-			this.btn_combine_mode_image[l - 1] = this.btn_combine_mode[l - 1].GetComponent<Image>();
-			this.btn_combine_mode_str_text[l - 1] = this.btn_combine_mode_str[l - 1].GetComponent<Text>();
+			this.btn_combine_mode_image[i - 1] = this.btn_combine_mode[i - 1].GetComponent<Image>();
+			this.btn_combine_mode_str_text[i - 1] = this.btn_combine_mode_str[i - 1].GetComponent<Text>();
 		}
 		this.SwitchCombineMode(2);
 		ColorUtility.TryParseHtmlString(this.shop_color_str_1, out this.shop_color_1);
 		ColorUtility.TryParseHtmlString(this.shop_color_str_2, out this.shop_color_2);
 		this.shopTotalPanel.transform.localScale = Vector3.zero;
-		for (int m = 1; m <= 2; m++)
+		for (int i = 1; i <= 2; i++)
 		{
-			this.shopBtnImage[m - 1] = this.shopBtn[m - 1].GetComponent<Image>();
-			this.shopBtnIconImage[m - 1] = this.shopBtnIcon[m - 1].GetComponent<Image>();
-			this.shopBtnStrText[m - 1] = this.shopBtnStr[m - 1].GetComponent<Text>();
+			this.shopBtnImage[i - 1] = this.shopBtn[i - 1].GetComponent<Image>();
+			this.shopBtnIconImage[i - 1] = this.shopBtnIcon[i - 1].GetComponent<Image>();
+			this.shopBtnStrText[i - 1] = this.shopBtnStr[i - 1].GetComponent<Text>();
 		}
 		this.shopItemNameStrText = this.shopItemNameStr.GetComponent<Text>();
 		this.shopItemPriceStrText = this.shopItemPriceStr.GetComponent<Text>();
@@ -49,12 +49,12 @@ public partial class COPanelList : MonoBehaviour
 		this.saveLoadTitleStartPosition = this.saveLoadTitle.transform.localPosition;
 		this.saveLoadTitleEndPosition = new Vector3(0f, 430f, 0f);
 		this.saveLoadTitleStrText = this.saveLoadTitleStr.GetComponent<Text>();
-		for (int n = 1; n <= 8; n++)
+		for (int i = 1; i <= 8; i++)
 		{
-			this.btnLoadSlotStartPosition[n - 1] = this.btnSaveLoadSlot[n - 1].transform.localPosition;
-			this.btnLoadSlotEndPosition[n - 1] = new Vector3(0f, this.btnSaveLoadSlot[n - 1].transform.localPosition.y, 0f);
-			this.btnSaveSlotStartPosition[n - 1] = new Vector3(this.btnLoadSlotStartPosition[n - 1].x, this.btnLoadSlotStartPosition[n - 1].y + 50f, 0f);
-			this.btnSaveSlotEndPosition[n - 1] = new Vector3(0f, this.btnLoadSlotStartPosition[n - 1].y + 50f, 0f);
+			this.btnLoadSlotStartPosition[i - 1] = this.btnSaveLoadSlot[i - 1].transform.localPosition;
+			this.btnLoadSlotEndPosition[i - 1] = new Vector3(0f, this.btnSaveLoadSlot[i - 1].transform.localPosition.y, 0f);
+			this.btnSaveSlotStartPosition[i - 1] = new Vector3(this.btnLoadSlotStartPosition[i - 1].x, this.btnLoadSlotStartPosition[i - 1].y + 50f, 0f);
+			this.btnSaveSlotEndPosition[i - 1] = new Vector3(0f, this.btnLoadSlotStartPosition[i - 1].y + 50f, 0f);
 		}
 		for (int slot = 1; slot <= 7; slot++)
 		{
