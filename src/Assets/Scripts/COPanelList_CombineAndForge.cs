@@ -658,8 +658,8 @@ public partial class COPanelList : MonoBehaviour
                     {
                         GameSlot.dissolveUntilTargetLv = true;
 
-                        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-                        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
+                        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+                        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
                         if (GameSlot.dataBag.item[curOrderId - 1].AttriTypeList.Contains(AttributeType.generatePotion) 
                             || GameSlot.dataBag.item[curOrderId - 1].AttriTypeList.Contains(AttributeType.copyItem))
                         {
@@ -774,9 +774,9 @@ public partial class COPanelList : MonoBehaviour
 
     private int TryForge(bool isMute = false)
     {
-        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
-        int id = GameSlot.dataBag.GetItemId(curruntBagPositionId);
+        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
+        int id = GameSlot.dataBag.GetItemId(currentBagPositionId);
 
         int curLv = GameSlot.dataBag.item[curOrderId - 1].lv;
 
@@ -798,7 +798,7 @@ public partial class COPanelList : MonoBehaviour
             else
             {
                 int addDelta = 1 + GameSlot.dataBag.GetTotalForgeAtkPlus();
-                return ItemAddProgress(curruntBagPositionId, addDelta, false, isMute, false, GameSlot.TargetForgeLv, -1);
+                return ItemAddProgress(currentBagPositionId, addDelta, false, isMute, false, GameSlot.TargetForgeLv, -1);
             }
 
         }
@@ -821,9 +821,9 @@ public partial class COPanelList : MonoBehaviour
 
     public void Forge()
     {
-        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
-        int id = GameSlot.dataBag.GetItemId(curruntBagPositionId);
+        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
+        int id = GameSlot.dataBag.GetItemId(currentBagPositionId);
         int curLv = GameSlot.dataBag.item[curOrderId - 1].lv;
 
         if (GameStatus.CurrentSceneState == SceneState.playing_infopanel)
@@ -843,7 +843,7 @@ public partial class COPanelList : MonoBehaviour
             else
             {
                 int addDelta = 1 + GameSlot.dataBag.GetTotalForgeAtkPlus();
-                ItemAddProgress(curruntBagPositionId, addDelta, false, false, false, GameSlot.TargetForgeLv, GameSlot.targetDissolveLv);
+                ItemAddProgress(currentBagPositionId, addDelta, false, false, false, GameSlot.TargetForgeLv, GameSlot.targetDissolveLv);
             }
 
         }
