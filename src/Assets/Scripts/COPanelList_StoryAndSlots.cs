@@ -183,20 +183,20 @@ public partial class COPanelList : MonoBehaviour
     {
         if (GameSlot.CanSave)
         {
-            int savelotId = 0;
+            int slotId = 0;
             if (id > 0)
             {
-                savelotId = (GameSlot.currentSlotPage - 1) * 6 + id;
+                slotId = (GameSlot.currentSlotPage - 1) * 6 + id;
             }
-            if (PlayerPrefs.HasKey("ProgressSlotStr3_" + savelotId))
+            if (PlayerPrefs.HasKey("ProgressSlotStr3_" + slotId))
             {
                 COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["warning"].ToString(),
                     SentenceBank.pack.sentences["isOverWriteOrNot"].ToString(),
-                    new SystemOrderFunctionUnit(SystemFunctionType.saveSlot, new int[] { savelotId }), false));
+                    new SystemOrderFunctionUnit(SystemFunctionType.saveSlot, new int[] { slotId }), false));
             }
             else
             {
-                GameSlot.AddSystemOrderFunction(SystemFunctionType.saveSlot, new int[] { savelotId });
+                GameSlot.AddSystemOrderFunction(SystemFunctionType.saveSlot, new int[] { slotId });
             }
         }
 
@@ -210,25 +210,25 @@ public partial class COPanelList : MonoBehaviour
 
     private void TryLoadInSlot(int id = 0)
     {
-        int savelotId = 0;
+        int slotId = 0;
         if (id > 0)
         {
-            savelotId = (GameSlot.currentSlotPage - 1) * 6 + id;
+            slotId = (GameSlot.currentSlotPage - 1) * 6 + id;
         }
-        if (PlayerPrefs.HasKey("ProgressSlotStr3_" + savelotId))
+        if (PlayerPrefs.HasKey("ProgressSlotStr3_" + slotId))
         {
             if (GameStatus.CurrentSceneState == SceneState.playing_loadlist)
             {
                 COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["warning"].ToString(),
                 SentenceBank.pack.sentences["isLoadHereOrNot"].ToString(),
-                new SystemOrderFunctionUnit(SystemFunctionType.loadSlot, new int[] { savelotId }), false));
+                new SystemOrderFunctionUnit(SystemFunctionType.loadSlot, new int[] { slotId }), false));
             }
             else if (GameStatus.CurrentSceneState == SceneState.title_loadlist)
             {
                 StopCoroutine("CloseLoadListCR");
                 StartCoroutine("CloseLoadListCR");
                 GameSlot.InitData();
-                GameSlot.LoadSingleSlot(savelotId);
+                GameSlot.LoadSingleSlot(slotId);
                 StopCoroutine("FromTitleToPlayingIn");
                 StartCoroutine("FromTitleToPlayingIn", false);
             }
@@ -239,21 +239,21 @@ public partial class COPanelList : MonoBehaviour
 
     public void TryDeleteSlot(int id = 0)
     {
-        int savelotId = 0;
+        int slotId = 0;
         if (id > 0)
         {
-            savelotId = (GameSlot.currentSlotPage - 1) * 6 + id;
+            slotId = (GameSlot.currentSlotPage - 1) * 6 + id;
         }
         if (GameStatus.CurrentSceneState == SceneState.playing_savelist
          || GameStatus.CurrentSceneState == SceneState.playing_loadlist
          || GameStatus.CurrentSceneState == SceneState.title_loadlist)
         {
-            PlayerPrefs.DeleteKey("ProgressSlotStr3_" + savelotId);
+            PlayerPrefs.DeleteKey("ProgressSlotStr3_" + slotId);
         }
         else if (GameStatus.CurrentSceneState == SceneState.abyss_layout_save
             || GameStatus.CurrentSceneState == SceneState.abyss_layout_load)
         {
-            PlayerPrefs.DeleteKey("abyss_start_layout_" + savelotId);
+            PlayerPrefs.DeleteKey("abyss_start_layout_" + slotId);
         }
 
         UpdateSaveLoadSlotBriefText();
