@@ -511,10 +511,10 @@ public partial class COPanelList : MonoBehaviour {
 	}
 
 	private void UpdatePlayingBack() {
-		int preId = GameSlot.current_mss.scenePrefabSwitchInt[0];
+		int backId = GameSlot.current_mss.scenePrefabSwitchInt[0];
 		for (int i = 1; i <= playingBackLayer_list.Count; i++) {
 			playingBackLayer_list[i - 1].transform.localScale = Vector3.zero;
 		}
-		playingBackLayer_list[preId - 1].transform.localScale = Vector3.one;
+		playingBackLayer_list[backId - 1].transform.localScale = Vector3.one;
 	}
 }
