@@ -124,7 +124,7 @@ public partial class COPanelList : MonoBehaviour
 
 
 
-    #region function 1 hint: buff debuff
+    #region buff debuff
     [SerializeField]
     GameObject[] heroDebuffs = new GameObject[2];
     [SerializeField]
@@ -164,7 +164,7 @@ public partial class COPanelList : MonoBehaviour
     Image[] monsterBuffsBarImage= new Image[3];
     #endregion
 
-    #region function abyss takeDownEquip, exp, rightDownIdx
+    #region abyss equip take-down buttons and exp bars
     [SerializeField]
     GameObject[] abyss_takeDownEquip_btns = new GameObject[5];
     [SerializeField]
@@ -227,7 +227,7 @@ public partial class COPanelList : MonoBehaviour
     Vector3 otherFunctionPanelHidePosition = new Vector3(0f, -960f, 0f);
     #endregion
 
-    #region function 7 survey
+    #region abyss fight ui setting and survey
     int editAbyssHeroId = 1;
 
     public void ChangeHeroHeightInAbyssFightUISetting(int delta)
