@@ -20,7 +20,7 @@ public class SpeakBubbleUnit : MonoBehaviour {
 
     public int speed;
 
-    private int speed2;
+    private int speakerSpeed;
 
     private int waitMS;
 
@@ -96,7 +96,7 @@ public class SpeakBubbleUnit : MonoBehaviour {
         {
             speakerText.text = "";
             t = -1.5f;
-            speed2 = Mathf.RoundToInt(textFlowTime * 1000f / fullSpeakerStr.Length);
+            speakerSpeed = Mathf.RoundToInt(textFlowTime * 1000f / fullSpeakerStr.Length);
         }
 
         isManualSentence = GameSlot.IsRealManualRead; 
@@ -151,7 +151,7 @@ public class SpeakBubbleUnit : MonoBehaviour {
             if (t < textFlowTime)
             {
                 transform.localPosition = new Vector3(0, 0, 0);
-                speakerText.text = fullSpeakerStr.Substring(0, Mathf.Min(fullSpeakerStr.Length, Mathf.CeilToInt(t / (speed2 * 0.001f))));
+                speakerText.text = fullSpeakerStr.Substring(0, Mathf.Min(fullSpeakerStr.Length, Mathf.CeilToInt(t / (speakerSpeed * 0.001f))));
                 sentenceText.text = fullStr.Substring(0, Mathf.Min(fullStr.Length, Mathf.CeilToInt(t / (speed * 0.001f))));
             }
             else if (t < this.totalTime)
