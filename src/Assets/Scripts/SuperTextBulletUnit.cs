@@ -89,8 +89,8 @@ public class SuperTextBulletUnit : MonoBehaviour {
             } else if(bType == SuperTextBulletType.fly_by)
             {
                 transform.localPosition += new Vector3(-500f * Time.deltaTime, 0, 0);
-                float tempVar = 1.3f - Mathf.Abs(transform.localPosition.x) / 600f;
-                transform.localScale = new Vector3(1f, Mathf.Min(1f, Mathf.Max(0, tempVar)), 1f);
+                float scaleY = 1.3f - Mathf.Abs(transform.localPosition.x) / 600f;
+                transform.localScale = new Vector3(1f, Mathf.Min(1f, Mathf.Max(0, scaleY)), 1f);
                 if (transform.localPosition.x < -270 - width/2)
                 {
                     Destroy(gameObject);
