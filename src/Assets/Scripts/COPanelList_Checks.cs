@@ -54,7 +54,7 @@ public partial class COPanelList : MonoBehaviour {
 				GameSlot.playerReadRushPower = GameSlot.defaultReadSpeed;
 			}
 		}
-		if (GameSlot.current_mss.functionOpenState == 11111) {
+		if (GameSlot.current_mss.functionOpenState == MapStory.lockAllFunctionNum) {
 			panelLockHint.transform.localScale = new Vector3(1, 1, 1);
 			for (int i = 1; i <= 4; i++) {
 				autoForgeTitleText[i - 1].text = "";
@@ -443,11 +443,11 @@ public partial class COPanelList : MonoBehaviour {
 	private void CheckClickSpeed() {
 		if (Input.GetMouseButtonDown(0)) {
 			GameSlot.shousu_time.Add(Time.time);
-			if (GameSlot.shousu_time.Count > 10) {
+			if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount) {
 				GameSlot.shousu_time.RemoveAt(0);
 				shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond;
 			}
-			if (GameSlot.ClickPerSecond >= 10) {
+			if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond) {
 				Debug.Log ("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
 				SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(), 30, new Color(0.7f, 0.2f, 0.2f), forgeErrorPosition + (new Vector3(0, 200, 0)), "cps", 0.5f));
 			}
@@ -511,10 +511,10 @@ public partial class COPanelList : MonoBehaviour {
 	}
 
 	private void UpdatePlayingBack() {
-		int preId = GameSlot.current_mss.scenePrefabSwitchInt[0];
+		int backId = GameSlot.current_mss.scenePrefabSwitchInt[0];
 		for (int i = 1; i <= playingBackLayer_list.Count; i++) {
 			playingBackLayer_list[i - 1].transform.localScale = Vector3.zero;
 		}
-		playingBackLayer_list[preId - 1].transform.localScale = Vector3.one;
+		playingBackLayer_list[backId - 1].transform.localScale = Vector3.one;
 	}
 }

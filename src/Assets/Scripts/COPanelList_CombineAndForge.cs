@@ -517,12 +517,12 @@ public partial class COPanelList : MonoBehaviour
     public void OpenPanelAutoForge()
     {
         GameSlot.shousu_time.Add(Time.time);
-        if (GameSlot.shousu_time.Count > 10)
+        if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
         {
             GameSlot.shousu_time.RemoveAt(0);
             shousuText.text = "每秒点击次数="+GameSlot.ClickPerSecond.ToString();
         }
-        if (GameSlot.ClickPerSecond >= 10)
+        if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
         {
             Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
             SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(),
@@ -614,12 +614,12 @@ public partial class COPanelList : MonoBehaviour
     public void OpenPanelAutoDissolve()
     {
         GameSlot.shousu_time.Add(Time.time);
-        if (GameSlot.shousu_time.Count > 10)
+        if (GameSlot.shousu_time.Count > GameSlot.ShouSuTimeListMaxCount)
         {
             GameSlot.shousu_time.RemoveAt(0);
             shousuText.text = "每秒点击次数=" + GameSlot.ClickPerSecond.ToString();
         }
-        if (GameSlot.ClickPerSecond >= 10)
+        if (GameSlot.ClickPerSecond >= GameSlot.MaxClickPerSecond)
         {
             Debug.Log("GameSlot.ClickPerSecond = " + GameSlot.ClickPerSecond);
             SuperTextBullet.superTextBulletList.Add(new SuperTextBullet(SentenceBank.pack.sentences["click_too_fast"].ToString(),
@@ -658,8 +658,8 @@ public partial class COPanelList : MonoBehaviour
                     {
                         GameSlot.dissolveUntilTargetLv = true;
 
-                        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-                        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
+                        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+                        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
                         if (GameSlot.dataBag.item[curOrderId - 1].AttriTypeList.Contains(AttributeType.generatePotion) 
                             || GameSlot.dataBag.item[curOrderId - 1].AttriTypeList.Contains(AttributeType.copyItem))
                         {
@@ -774,9 +774,9 @@ public partial class COPanelList : MonoBehaviour
 
     private int TryForge(bool isMute = false)
     {
-        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
-        int id = GameSlot.dataBag.GetItemId(curruntBagPositionId);
+        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
+        int id = GameSlot.dataBag.GetItemId(currentBagPositionId);
 
         int curLv = GameSlot.dataBag.item[curOrderId - 1].lv;
 
@@ -798,7 +798,7 @@ public partial class COPanelList : MonoBehaviour
             else
             {
                 int addDelta = 1 + GameSlot.dataBag.GetTotalForgeAtkPlus();
-                return ItemAddProgress(curruntBagPositionId, addDelta, false, isMute, false, GameSlot.TargetForgeLv, -1);
+                return ItemAddProgress(currentBagPositionId, addDelta, false, isMute, false, GameSlot.TargetForgeLv, -1);
             }
 
         }
@@ -821,9 +821,9 @@ public partial class COPanelList : MonoBehaviour
 
     public void Forge()
     {
-        int curruntBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
-        int curOrderId = GameSlot.dataBag.GetItemOrderId(curruntBagPositionId);
-        int id = GameSlot.dataBag.GetItemId(curruntBagPositionId);
+        int currentBagPositionId = GameSlot.dataBag.currentChoosedPositionId;
+        int curOrderId = GameSlot.dataBag.GetItemOrderId(currentBagPositionId);
+        int id = GameSlot.dataBag.GetItemId(currentBagPositionId);
         int curLv = GameSlot.dataBag.item[curOrderId - 1].lv;
 
         if (GameStatus.CurrentSceneState == SceneState.playing_infopanel)
@@ -843,7 +843,7 @@ public partial class COPanelList : MonoBehaviour
             else
             {
                 int addDelta = 1 + GameSlot.dataBag.GetTotalForgeAtkPlus();
-                ItemAddProgress(curruntBagPositionId, addDelta, false, false, false, GameSlot.TargetForgeLv, GameSlot.targetDissolveLv);
+                ItemAddProgress(currentBagPositionId, addDelta, false, false, false, GameSlot.TargetForgeLv, GameSlot.targetDissolveLv);
             }
 
         }
