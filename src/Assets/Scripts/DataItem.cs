@@ -75,7 +75,7 @@ public class DataItem
     }
     public string NameWithLv
     {
-        get { return SentenceBank.pack.sentences["lv_active_string"].Replace("n", lv.ToString()) + Name; }
+        get { return SentenceBank.pack.sentences["lv_active_string"].ToString().Replace("n", lv.ToString()) + Name; }
     }
     public string Desc
     {

@@ -57,8 +57,8 @@ public class GameStatus{
             int count = 0;
             for (int i = 1; i <= SuperTextBullet.superTextBulletList.Count; i++)
             {
-                if ((SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"])
-                ||(SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"]))
+                if ((SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_hot"].ToString())
+                ||(SuperTextBullet.superTextBulletList[i - 1].text == SentenceBank.pack.sentences["abyss_bag_absorb_cold"].ToString()))
                 {
                     count++;
                 }

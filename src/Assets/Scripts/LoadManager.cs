@@ -143,7 +143,7 @@ public class LoadManager : MonoBehaviour{
 
         //检查网络是否通畅
         if (Application.internetReachability == NetworkReachability.NotReachable){
-            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["error"],SentenceBank.pack.sentences["net_not_link"],SystemFunctionType.none,false));
+            COMsgbox.newMsgBoxList.Add(new MsgBox(SentenceBank.pack.sentences["error"].ToString(),SentenceBank.pack.sentences["net_not_link"].ToString(),SystemFunctionType.none,false));
         }
     }
 
